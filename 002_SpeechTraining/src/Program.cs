@@ -1,0 +1,46 @@
+/*
+ * Starts two processes one after the other: the vendor's shell with a minimize argument, and then
+ * the speech wizard for US English user training. Neither process is awaited, so the wizard can
+ * open before the shell has finished minimizing.
+ */
+using System;
+using System.Diagnostics;
+
+namespace SpeechTraining
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            DisplaySpeechTraining();
+        }
+
+        public static void DisplaySpeechTraining()
+        {
+            try
+            {
+                Process process = new Process();
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.FileName = @"C:\Program Files (x86)\Hewlett-Packard\TouchSmart\SmartCenter 2.0\SmartCenter.exe";
+                process.StartInfo.Arguments = "minimize";
+                process.Start();
+
+                Process process1 = new Process();
+
+                process1.StartInfo.UseShellExecute = false;
+                process1.StartInfo.WorkingDirectory = @"C:\Windows\System32\Speech\SpeechUX";
+                process1.StartInfo.FileName = @"C:\Windows\System32\Speech\SpeechUX\SpeechUXWiz.exe";
+                process1.StartInfo.Arguments = "UserTraining,en-US";
+                process1.Start();
+
+            }
+            catch (Exception)
+            {
+                // Any exception, such as a missing executable, ends the method quietly, and if the
+                // first start throws, the wizard is never launched.
+                return;
+            }
+
+        }
+    }
+}

@@ -22,7 +22,6 @@ using ixvevo.BRANEREX.UI.Controls;
 using CookingCenter.SharedControls;
 using CookingCenter.RecipeDataMgmt;
 using CookingCenter.ManageRecipeControls;
-using CookingCenter.Resources;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 

@@ -28,7 +28,6 @@ using System.Collections.Generic;
 using CookingCenter.BluetoothControls;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
-using HP.TouchSmart.InfoviewWindow;
 using System.Diagnostics;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;

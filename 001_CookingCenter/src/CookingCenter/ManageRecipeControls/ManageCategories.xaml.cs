@@ -20,7 +20,6 @@ using System.Windows.Media.Imaging;
 using CookingCenter.RecipeDataMgmt;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using CookingCenter.RecipeClasses;
 using CookingCenter.SharedControls;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;

@@ -24,7 +24,6 @@ using System.IO.IsolatedStorage;
 using System.Windows.Forms;
 using System.Windows.Media.Effects;
 using System.Windows.Forms.Integration;
-using CookingCenter.Utilities;
 using CookingCenter.RecipeDataMgmt;
 using CookingCenter.SharedControls;
 using Application = System.Windows.Application;

@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
-using CookingCenter.Resources;
 using System.Diagnostics;
 
 namespace CookingCenter.RecipeDataMgmt

@@ -1,5 +1,5 @@
 /*
- * Extends ListBox with timer-driven inertial scrolling. Each timer tick applies friction to the
+ * Adds timer-driven inertial scrolling to the list. Each timer tick applies friction to the
  * velocity and moves the scroll offsets. When inertia ends or the list is empty, it snaps to an
  * item, prunes the removed-item list, raises a selection change and ends the drag. For endless
  * scrolling, a window of integer keys is mapped onto Items with modulo arithmetic, so keys past
@@ -12,7 +12,7 @@ using System.Windows.Input;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using System.Timers;
+using System.Windows.Threading;
 
 namespace ixvevo.BRANEREX.UI.Controls 
 {
@@ -25,7 +25,7 @@ namespace ixvevo.BRANEREX.UI.Controls
     /// will need alot of work and support for scenarios where this might get reused by other customers
     /// 
     /// </remarks>
-    public partial class DirectManipulationListSelector : ListBox
+    public partial class DirectManipulationListSelector
     {
         #region fields
 
@@ -48,24 +48,6 @@ namespace ixvevo.BRANEREX.UI.Controls
 
         #endregion
 
-        #region Constructors
-
-        /// <summary>
-        /// The timer ticks every INERTIAINTERVALMS milliseconds. OnInertiaTimerTick uses the same
-        /// constant, converted to seconds, for its motion step.
-        /// </summary>
-        public DirectManipulationListSelector() : base()
-        {
-            ResetVisual();
-
-            _inertiaTimer.Interval = new TimeSpan(0, 0, 0, 0, INERTIAINTERVALMS);
-            _inertiaTimer.Tick += new EventHandler(OnInertiaTimerTick);
-
-            AddRoutedHandlers();
-        }
-
-        #endregion
-
         #region Initialization
 
         /// <summary>
@@ -73,6 +55,43 @@ namespace ixvevo.BRANEREX.UI.Controls
         /// </summary>
         private void AddRoutedHandlers()
         {
+            // Preview handlers see the press before the ItemHolder panel does; the panel makes the
+            // content follow the pointer and springs it back past an edge, and the timer glides it
+            // on after the release.
+            this.PreviewMouseLeftButtonDown += delegate(object sender, MouseButtonEventArgs e)
+            {
+                StopVelocityTimer();
+                _isDragTransition = true;
+                StartingHorizOffset = ScrollHorizOffsetPos;
+                StartingVertOffset = ScrollVertOffsetPos;
+                _lastDragPoint = e.GetPosition(this);
+                _lastDragTime = e.Timestamp;
+            };
+            this.PreviewMouseMove += delegate(object sender, MouseEventArgs e)
+            {
+                if (_isDragTransition && e.LeftButton == MouseButtonState.Pressed && e.Timestamp > _lastDragTime)
+                {
+                    Point point = e.GetPosition(this);
+                    _inertiaProperties.LastVelocity = _inertiaProperties.Velocity;
+                    _inertiaProperties.Velocity = (point - _lastDragPoint) * (1000.0 / (e.Timestamp - _lastDragTime));
+                    _lastDragPoint = point;
+                    _lastDragTime = e.Timestamp;
+                }
+            };
+            this.PreviewMouseLeftButtonUp += delegate(object sender, MouseButtonEventArgs e)
+            {
+                // A release that follows a recent, fast enough move starts the glide.
+                if (_isDragTransition && e.Timestamp - _lastDragTime < 100 &&
+                    _inertiaProperties.Velocity.Length > MINIMUMVELOCITY)
+                {
+                    _isInertialScroll = true;
+                    _inertiaTimer.Start();
+                }
+                else
+                {
+                    DragEnded();
+                }
+            };
         }
 
         #endregion
@@ -172,6 +191,12 @@ namespace ixvevo.BRANEREX.UI.Controls
             // Each offset decreases by velocity times the tick in seconds; for instance, a
             // velocity of 500 per second over a 20 ms tick moves it by 10.
             ScrollHorizOffsetPos -= (_inertiaProperties.Velocity.X * INERTIAINTERVALMS * .001);            
+
+            // Friction has slowed the glide to a stop; the next tick settles it.
+            if (_inertiaProperties.Velocity.Length < MINIMUMVELOCITY)
+            {
+                _isInertialScroll = false;
+            }
         }
 
         #endregion
@@ -234,6 +259,241 @@ namespace ixvevo.BRANEREX.UI.Controls
             }
 
             return tempSet;
+        }
+
+        #endregion
+
+        #region Inertia and scroll position
+
+        /// <summary>
+        /// Timer interval in milliseconds, and the speed in units per second under which a glide
+        /// ends.
+        /// </summary>
+        private const int INERTIAINTERVALMS = 20;
+        private const double MINIMUMVELOCITY = 10;
+
+        private bool _isInertialScroll;
+        private InertiaProperties _inertiaProperties = new InertiaProperties();
+        private DispatcherTimer _inertiaTimer = new DispatcherTimer();
+
+        /// <summary>
+        /// The snap animation; _isAnimationPlaying is set while it runs.
+        /// </summary>
+        private Storyboard _sb;
+        private bool _isAnimationPlaying;
+
+        /// <summary>
+        /// Items removed from the list while it scrolled.
+        /// </summary>
+        private List<object> _RemovedItems = new List<object>();
+
+        /// <summary>
+        /// Pointer position and time of the last move during a press, from which the release
+        /// velocity is taken.
+        /// </summary>
+        private Point _lastDragPoint;
+        private int _lastDragTime;
+
+        /// <summary>
+        /// Length of one item along the scroll axis, the number of items that fit in view and the
+        /// spare ones kept beside them, and the window of keys that endless scrolling maps onto
+        /// Items.
+        /// </summary>
+        private double _itemSize;
+        private int _containerCount;
+        private int _bufferCount = 2;
+        private Dictionary<int, object> _virtualizationItems;
+
+        private enum Direction
+        {
+            None,
+            Previous,
+            Next
+        }
+
+        /// <summary>
+        /// Velocity of the content in units per second, slowed by a friction proportional to it
+        /// (F = -k*v).
+        /// </summary>
+        private class InertiaProperties
+        {
+            private const double FRICTION = 3;
+
+            public Vector Velocity;
+            public Vector LastVelocity;
+
+            public void CancelInertia()
+            {
+                Velocity = LastVelocity = new Vector();
+            }
+
+            public void FrictionalForceDeceleration(double seconds)
+            {
+                LastVelocity = Velocity;
+                Velocity -= Velocity * Math.Min(1, FRICTION * seconds);
+            }
+        }
+
+        private DirectManipulationStackPanel ItemHolder
+        {
+            get { return GetTemplateChild("ItemHolder") as DirectManipulationStackPanel; }
+        }
+
+        /// <summary>
+        /// The axis along which the items scroll: that of the ItemHolder panel.
+        /// </summary>
+        private Orientation Type
+        {
+            get
+            {
+                DirectManipulationStackPanel panel = ItemHolder;
+                return (panel == null) ? Orientation.Vertical : panel.Orientation;
+            }
+        }
+
+        /// <summary>
+        /// How far the content is scrolled from its start, on each axis; 0 shows the first item.
+        /// Only the panel's own axis moves.
+        /// </summary>
+        private double ScrollVertOffsetPos
+        {
+            get { return GetScrollOffset(Orientation.Vertical); }
+            set { SetScrollOffset(Orientation.Vertical, value); }
+        }
+
+        private double ScrollHorizOffsetPos
+        {
+            get { return GetScrollOffset(Orientation.Horizontal); }
+            set { SetScrollOffset(Orientation.Horizontal, value); }
+        }
+
+        private Point Position
+        {
+            get { return new Point(ScrollHorizOffsetPos, ScrollVertOffsetPos); }
+        }
+
+        private double StartingHorizOffset { get; set; }
+
+        private double StartingVertOffset { get; set; }
+
+        private double GetScrollOffset(Orientation axis)
+        {
+            DirectManipulationStackPanel panel = ItemHolder;
+            return (panel == null || panel.Orientation != axis) ? 0 : -panel.LocationOffset;
+        }
+
+        /// <summary>
+        /// Moves the panel's offset and its resting target together, kept between the first item
+        /// and the last, so the panel's own easing has nothing left to do.
+        /// </summary>
+        private void SetScrollOffset(Orientation axis, double value)
+        {
+            DirectManipulationStackPanel panel = ItemHolder;
+            if (panel == null || panel.Orientation != axis)
+            {
+                return;
+            }
+            UpdateItemSize(panel);
+            double view = (axis == Orientation.Vertical) ? ActualHeight : ActualWidth;
+            double max = Math.Max(0, Items.Count * _itemSize - view);
+            panel.LocationOffset = panel.TargetOffset = -Normalize(Math.Min(max, value));
+        }
+
+        private void UpdateItemSize(DirectManipulationStackPanel panel)
+        {
+            FrameworkElement first = ItemContainerGenerator.ContainerFromIndex(0) as FrameworkElement;
+            if (first != null)
+            {
+                _itemSize = (panel.Orientation == Orientation.Vertical) ? first.ActualHeight : first.ActualWidth;
+            }
+            double view = (panel.Orientation == Orientation.Vertical) ? ActualHeight : ActualWidth;
+            _containerCount = (_itemSize > 0) ? (int)Math.Ceiling(view / _itemSize) : 0;
+        }
+
+        /// <summary>
+        /// The scroll offset that puts the selected item at the leading edge, or in the middle of
+        /// the view when centered.
+        /// </summary>
+        private double GetSelectedItemVerticalOffsetPos(bool centered)
+        {
+            double offset = Math.Max(0, SelectedIndex) * _itemSize;
+            if (centered)
+            {
+                offset -= (ActualHeight - _itemSize) / 2;
+            }
+            return Math.Max(0, offset);
+        }
+
+        /// <summary>
+        /// Lines the content up with an item boundary: the nearest one, or the next one in the
+        /// given direction.
+        /// </summary>
+        private void SnapToNextIndexInDirection(Direction direction)
+        {
+            if (_itemSize <= 0)
+            {
+                return;
+            }
+            double offset = (Type == Orientation.Vertical) ? ScrollVertOffsetPos : ScrollHorizOffsetPos;
+            double index = offset / _itemSize;
+            index = (direction == Direction.Next) ? Math.Ceiling(index) :
+                    (direction == Direction.Previous) ? Math.Floor(index) : Math.Round(index);
+
+            if (Type == Orientation.Vertical)
+            {
+                SnapToPosition(ScrollHorizOffsetPos, index * _itemSize);
+            }
+            else
+            {
+                SnapToPosition(index * _itemSize, ScrollVertOffsetPos);
+            }
+        }
+
+        /// <summary>
+        /// Glides the content to the given scroll offsets with a short animation of the panel's
+        /// offset, then leaves the panel resting there.
+        /// </summary>
+        private void SnapToPosition(double horizOffset, double vertOffset)
+        {
+            DirectManipulationStackPanel panel = ItemHolder;
+            if (panel == null)
+            {
+                return;
+            }
+            double from = panel.LocationOffset;
+            SetScrollOffset(Orientation.Horizontal, horizOffset);
+            SetScrollOffset(Orientation.Vertical, vertOffset);
+            double to = panel.LocationOffset;
+            if (from == to)
+            {
+                return;
+            }
+
+            DoubleAnimation animation = new DoubleAnimation(from, to, new Duration(TimeSpan.FromMilliseconds(200)), FillBehavior.Stop);
+            Storyboard.SetTarget(animation, panel);
+            Storyboard.SetTargetProperty(animation, new PropertyPath(DirectManipulationStackPanel.LocationOffsetProperty));
+            _sb = new Storyboard();
+            _sb.Children.Add(animation);
+            _sb.Completed += delegate { _isAnimationPlaying = false; };
+            _isAnimationPlaying = true;
+            _sb.Begin(this, true);
+        }
+
+        private void DragEnded()
+        {
+            _isDragTransition = false;
+        }
+
+        protected override void OnItemsChanged(System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            base.OnItemsChanged(e);
+            if (e.OldItems != null && _isInertialScroll)
+            {
+                foreach (object removed in e.OldItems)
+                {
+                    _RemovedItems.Add(removed);
+                }
+            }
         }
 
         #endregion

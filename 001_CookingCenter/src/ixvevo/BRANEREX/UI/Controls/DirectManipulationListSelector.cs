@@ -16,7 +16,7 @@ using System.Windows.Threading;
 
 namespace ixvevo.BRANEREX.UI.Controls
 {
-   public class DirectManipulationListSelector : ItemsControl
+   public partial class DirectManipulationListSelector : ItemsControl
    {
       public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
       public delegate void ItemSelectedEventHandler(object sender, ItemSelectedEventArgs e);
@@ -82,6 +82,15 @@ namespace ixvevo.BRANEREX.UI.Controls
          // Reapplies the current index once loaded, because SetSelectedIndex() skips containers
          // that have not been generated yet.
          this.Loaded += new RoutedEventHandler(DirectManipulationListSelector_Loaded);
+
+         // The timer ticks every INERTIAINTERVALMS milliseconds. OnInertiaTimerTick uses the same
+         // constant, converted to seconds, for its motion step.
+         ResetVisual();
+
+         _inertiaTimer.Interval = new TimeSpan(0, 0, 0, 0, INERTIAINTERVALMS);
+         _inertiaTimer.Tick += new EventHandler(OnInertiaTimerTick);
+
+         AddRoutedHandlers();
       }
 
       void DirectManipulationListSelector_Loaded(object sender, RoutedEventArgs e)
@@ -158,9 +167,10 @@ namespace ixvevo.BRANEREX.UI.Controls
       {
          if (this.IsItemItsOwnContainerOverride(e.Source))
          {
-            // The ListBoxItem itself is kept here, not its Content, so the release matches it only
-            // when the item list holds that ListBoxItem directly.
-            _potentialSelectedItem = e.Source;
+            // A container generated for a plain data item maps back to that item; a ListBoxItem
+            // that the item list holds directly is its own item.
+            object item = ItemContainerGenerator.ItemFromContainer((DependencyObject)e.Source);
+            _potentialSelectedItem = (item == DependencyProperty.UnsetValue) ? e.Source : item;
          }
          else
          {
@@ -297,12 +307,11 @@ namespace ixvevo.BRANEREX.UI.Controls
                   SelectedItem = lbi.Content;
                   lbi.IsSelected = true;
 
-                  SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(SelectionChangedEvent, SelectedItem, _userInputType);
+                  UserInputType inputType = _userInputType;
                   // Cleared before raising, so if a handler sets SelectedIndex directly that
                   // change is reported as Undefined.
                   _userInputType = UserInputType.Undefined;
-                  eventArgs.Source = this;
-                  RaiseEvent(eventArgs);
+                  RaiseSelectionChangedEvent(inputType);
                }
                else if (lbi.IsSelected)
                {
@@ -362,6 +371,13 @@ namespace ixvevo.BRANEREX.UI.Controls
       {
          add { AddHandler(ItemReSelectedEvent, value); }
          remove { RemoveHandler(ItemReSelectedEvent, value); }
+      }
+
+      private void RaiseSelectionChangedEvent(UserInputType inputType)
+      {
+         SelectionChangedEventArgs eventArgs = new SelectionChangedEventArgs(SelectionChangedEvent, SelectedItem, inputType);
+         eventArgs.Source = this;
+         RaiseEvent(eventArgs);
       }
 
       /// <summary>

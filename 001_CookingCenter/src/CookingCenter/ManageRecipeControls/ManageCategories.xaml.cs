@@ -101,6 +101,7 @@ namespace CookingCenter.ManageRecipeControls
             brdCancel.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(brdCancel_PreviewMouseLeftButtonUp);
             brdAddCategory.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(brdAddCategory_PreviewMouseLeftButtonUp);
             btnCancelCategory.Click += new RoutedEventHandler(btnCancelCategory_Click);
+            btnDoneCategory.Click += new RoutedEventHandler(btnDoneCategory_Click);
             lbxFoodCategories.ItemSelected += new DirectManipulationListSelector.ItemSelectedEventHandler(lbxFoodCategories_ItemSelected);
             // Returns at once; pictures arrive in lbxCategoryPics one by one from the worker, so
             // the list may still be partly filled while the user works.
@@ -128,6 +129,7 @@ namespace CookingCenter.ManageRecipeControls
             brdCancel.PreviewMouseLeftButtonUp -= new MouseButtonEventHandler(brdCancel_PreviewMouseLeftButtonUp);
             brdAddCategory.PreviewMouseLeftButtonUp -= new MouseButtonEventHandler(brdAddCategory_PreviewMouseLeftButtonUp);
             btnCancelCategory.Click -= new RoutedEventHandler(btnCancelCategory_Click);
+            btnDoneCategory.Click -= new RoutedEventHandler(btnDoneCategory_Click);
             lbxFoodCategories.ItemSelected -= new DirectManipulationListSelector.ItemSelectedEventHandler(lbxFoodCategories_ItemSelected);
         }
 

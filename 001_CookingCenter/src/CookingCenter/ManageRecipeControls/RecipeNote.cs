@@ -80,8 +80,7 @@ namespace CookingCenter.ManageRecipeControls
             // the grid's translate X to 400 over 0.3 seconds, moving it to the right.
             var board = ((Storyboard)FindResource("SlideOut")).Clone();
             board.Begin(grdNotesHolder, true);
-            RecipeData rcpData = Recipe.DeserializeRecipeData(NoteRecipeTitle);
-            rcpData.IsNoteViewable = false;
+            StoreNoteViewable(false);
         }
         private void chbNotes_Checked(object sender, RoutedEventArgs e)
         {
@@ -91,8 +90,27 @@ namespace CookingCenter.ManageRecipeControls
             {
                 var board = ((Storyboard)FindResource("SlideIn")).Clone();
                 board.Begin(grdNotesHolder, true);
+                StoreNoteViewable(true);
+            }
+        }
+
+        /// <summary>
+        /// Remembers whether the recipe's note shows, stored the way save stores the note.
+        /// </summary>
+        private void StoreNoteViewable(bool isViewable)
+        {
+            if (NoteRecipeTitle.Equals(string.Empty))
+            {
+                return;
+            }
+            try
+            {
                 RecipeData rcpData = Recipe.DeserializeRecipeData(NoteRecipeTitle);
-                rcpData.IsNoteViewable = true;
+                rcpData.IsNoteViewable = isViewable;
+                new Recipe().AddRecipe(rcpData);
+            }
+            catch (Exception)
+            {
             }
         }
         //================================== HIDE AND SHOW NOTES AREA ENDS HERE ==========================

@@ -50,6 +50,8 @@ namespace CookingCenter
 
         public WindowMain()
         {
+            InitializeComponent();
+
             // The key is opened read-only under LocalMachine. Its presence alone marks the shell
             // as installed; none of its values are read.
             Microsoft.Win32.RegistryKey currect_user = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths\\SmartCenter.exe", false);

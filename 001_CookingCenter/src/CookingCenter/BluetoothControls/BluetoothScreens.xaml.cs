@@ -78,6 +78,7 @@ namespace CookingCenter.BluetoothControls
             btnCancelCongratulations.Click -= new RoutedEventHandler(btnCancelCongratulations_Click);
             btnCancel.Click -= new RoutedEventHandler(btnCancel_Click);
             brdGetHelp.PreviewMouseLeftButtonUp -= new MouseButtonEventHandler(brdGetHelp_PreviewMouseLeftButtonUp);
+            brdRefresh.PreviewMouseLeftButtonUp -= new MouseButtonEventHandler(brdRefresh_PreviewMouseLeftButtonUp);
         }
 
         void BluetoothScreens_Loaded(object sender, RoutedEventArgs e)
@@ -91,6 +92,7 @@ namespace CookingCenter.BluetoothControls
             btnCancelCongratulations.Click += new RoutedEventHandler(btnCancelCongratulations_Click);
             btnCancel.Click += new RoutedEventHandler(btnCancel_Click);
             brdGetHelp.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(brdGetHelp_PreviewMouseLeftButtonUp);
+            brdRefresh.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(brdRefresh_PreviewMouseLeftButtonUp);
         }
 
         /// <summary>

@@ -545,10 +545,10 @@ namespace CookingCenter.MainLayoutControls
         {
             HeadsetName = string.Empty;
 
-            // A successful CONNECT first asks m_BluetoothSupport to connect the headset found
-            // during inquiry; the block below also runs for the same action, so a failed CONNECT
-            // applies the disconnected state twice.
-            if (action == BluetoothSupport.BTActions.CONNECT)       // Connecting to already paired headset
+            // A successful PAIR asks m_BluetoothSupport to connect the headset found during
+            // inquiry, whose CONNECT result then updates the buttons below; a failed PAIR shows
+            // the disconnected state.
+            if (action == BluetoothSupport.BTActions.PAIR)       // Connecting to already paired headset
             {
                 if (status)
                 {
@@ -961,6 +961,7 @@ namespace CookingCenter.MainLayoutControls
                 }
 
                 tblRecipeName.Text = Rcp.RecipeTitle;
+                SelectedTitle = Rcp.RecipeTitle;
 
                 if (lbxIngredients != null)
                     lbxIngredients.Items.Clear();
@@ -1444,7 +1445,7 @@ namespace CookingCenter.MainLayoutControls
                     {
                         int iSpeechNext = iSpeechIndex;
 
-                        if (iSpeechNext >= 0)
+                        if (iSpeechNext > 0)
                         {
                             SpeakText(spTextForSpeech.ElementAt(iSpeechNext - 1));
                         }

@@ -393,13 +393,15 @@ namespace ixvevo.BRANEREX.UI.Controls
             {
                 return;
             }
-            UpdateItemSize(panel);
-            double view = (axis == Orientation.Vertical) ? ActualHeight : ActualWidth;
+            double view = UpdateItemSize(panel);
             double max = Math.Max(0, Items.Count * _itemSize - view);
             panel.LocationOffset = panel.TargetOffset = -Normalize(Math.Min(max, value));
         }
 
-        private void UpdateItemSize(DirectManipulationStackPanel panel)
+        /// <summary>
+        /// Measures one item and how many fit in view; returns the view's length along the axis.
+        /// </summary>
+        private double UpdateItemSize(DirectManipulationStackPanel panel)
         {
             FrameworkElement first = ItemContainerGenerator.ContainerFromIndex(0) as FrameworkElement;
             if (first != null)
@@ -408,6 +410,7 @@ namespace ixvevo.BRANEREX.UI.Controls
             }
             double view = (panel.Orientation == Orientation.Vertical) ? ActualHeight : ActualWidth;
             _containerCount = (_itemSize > 0) ? (int)Math.Ceiling(view / _itemSize) : 0;
+            return view;
         }
 
         /// <summary>

@@ -1032,9 +1032,12 @@ namespace CookingCenter.MainLayoutControls
             return Rcp;
         }
 
+        /// <summary>
+        /// The add form's web button opens the browser as Browse does, so its close is heard.
+        /// </summary>
         void AddNewReciepe_OnShowBrowserDelegate()
         {
-            uc_ReceipeBrowser.Visibility = Visibility.Visible;
+            btnBrowse_Click(null, null);
         }
 
         /// <summary>

@@ -166,16 +166,22 @@ namespace CookingCenter.ManageRecipeControls
             new Recipe().AddRecipe(data);
 
             // A renamed recipe leaves its old file behind; a change of case alone names the same
-            // file on Windows, which must not be deleted.
+            // file on Windows, which must not be deleted. DeleteRecipe reports the category whose
+            // list it changed; that one is not reported again below.
+            string reported = null;
             if (_editedRecipe != null && !string.Equals(_oldTitle, data.RecipeTitle, StringComparison.OrdinalIgnoreCase))
             {
+                Recipe.UpdateRcpListDelegate noteReported = name => reported = name;
+                Recipe.OnUpdateRcpListDelegate += noteReported;
                 Recipe.DeleteRecipe(_oldTitle, _oldCategory);
+                Recipe.OnUpdateRcpListDelegate -= noteReported;
             }
 
             if (OnUpdateRcpListAfterAddNewRcpDelegate != null)
             {
-                OnUpdateRcpListAfterAddNewRcpDelegate(category);
-                if (_editedRecipe != null && !_oldCategory.Equals(category))
+                if (!category.Equals(reported))
+                    OnUpdateRcpListAfterAddNewRcpDelegate(category);
+                if (_editedRecipe != null && !_oldCategory.Equals(category) && !_oldCategory.Equals(reported))
                 {
                     OnUpdateRcpListAfterAddNewRcpDelegate(_oldCategory);
                 }

@@ -383,8 +383,9 @@ namespace ixvevo.BRANEREX.UI.Controls
         }
 
         /// <summary>
-        /// Moves the panel's offset and its resting target together, kept between the first item
-        /// and the last, so the panel's own easing has nothing left to do.
+        /// Moves the panel's offset and its resting target together, kept between the start of the
+        /// content and its end, so the panel's own easing has nothing left to do. Items differ in
+        /// length, so the content's length is that of every generated container added up.
         /// </summary>
         private void SetScrollOffset(Orientation axis, double value)
         {
@@ -394,7 +395,16 @@ namespace ixvevo.BRANEREX.UI.Controls
                 return;
             }
             double view = UpdateItemSize(panel);
-            double max = Math.Max(0, Items.Count * _itemSize - view);
+            double content = 0;
+            for (int i = 0; i < Items.Count; i++)
+            {
+                UIElement item = ItemContainerGenerator.ContainerFromIndex(i) as UIElement;
+                if (item != null)
+                {
+                    content += (axis == Orientation.Vertical) ? item.DesiredSize.Height : item.DesiredSize.Width;
+                }
+            }
+            double max = Math.Max(0, content - view);
             panel.LocationOffset = panel.TargetOffset = -Normalize(Math.Min(max, value));
         }
 

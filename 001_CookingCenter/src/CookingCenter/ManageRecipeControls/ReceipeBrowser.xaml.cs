@@ -928,8 +928,7 @@ namespace CookingCenter.ManageRecipeControls
         cNew.PreviewMouseUp -= new MouseButtonEventHandler(FavSite_PreviewMouseUp);
       };
       FavoriteSites.Add(cNew);
-      bool bret = cNew.ApplyTemplate();
-      if (bret)
+      Action wireDelete = delegate
       {
         // Looks up the button named btnDeleteFav in the item template. If the template has none,
         // the item simply has no delete action.
@@ -944,6 +943,23 @@ namespace CookingCenter.ManageRecipeControls
           btn.Click -= new RoutedEventHandler(btnDeleteFav_click);
         };
         }
+      };
+      bool bret = cNew.ApplyTemplate();
+      if (bret)
+      {
+        wireDelete();
+      }
+      else
+      {
+        // A list never laid out yet (the browser loads collapsed) gives the item no template
+        // until it is shown; the item is wired once, when it is loaded with its template.
+        RoutedEventHandler onLoaded = null;
+        onLoaded = delegate(object s, RoutedEventArgs re)
+        {
+          cNew.Loaded -= onLoaded;
+          wireDelete();
+        };
+        cNew.Loaded += onLoaded;
       }
     }
 
@@ -1262,7 +1278,7 @@ namespace CookingCenter.ManageRecipeControls
           rdbRecipeSite_Click(null, null);
         }
         //  if ShowMeHow is selected and it is invisible
-        if (lbxRcpSites.SelectedItem.Equals(Application.Current.Resources["ShowMeHow"].ToString()) && string.IsNullOrEmpty(addressTextBox.Text.ToString()))
+        if (object.Equals(lbxRcpSites.SelectedItem, Application.Current.Resources["ShowMeHow"].ToString()) && string.IsNullOrEmpty(addressTextBox.Text.ToString()))
         {
           // show the clip board            
           ClipboardInfoGrid.Visibility = Visibility.Visible;

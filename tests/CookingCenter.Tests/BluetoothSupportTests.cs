@@ -60,6 +60,21 @@ namespace CookingCenter.Tests
         }
 
         [Fact]
+        public void ConnectThenPairAtOnceEachUseTheirOwnName()
+        {
+            List<Tuple<BluetoothSupport.BTActions, bool>> results = new List<Tuple<BluetoothSupport.BTActions, bool>>();
+            CountdownEvent done = new CountdownEvent(2);
+            support.OnBTResult += (act, status) => { lock (results) results.Add(Tuple.Create(act, status)); done.Signal(); };
+
+            support.ConnectBluetoothHeadset("Garage Radio");
+            support.PairBluetoothHeadset("Kitchen Set", "");
+
+            Assert.True(done.Wait(5000), "a result was never reported");
+            Assert.Contains(Tuple.Create(BluetoothSupport.BTActions.CONNECT, false), results);
+            Assert.Contains(Tuple.Create(BluetoothSupport.BTActions.PAIR, true), results);
+        }
+
+        [Fact]
         public void ConnectAndDisconnectReportTheirOutcome()
         {
             Assert.Equal(Tuple.Create(BluetoothSupport.BTActions.CONNECT, false),

@@ -76,6 +76,35 @@ namespace CookingCenter.Tests
             Assert.DoesNotContain(Recipe.DeserializeRecipeData(), r => r.RecipeTitle == "Test a b c d ");
         }
 
+        [Serializable]
+        public class NotARecipe
+        {
+            public static bool Built;
+            [System.Runtime.Serialization.OnDeserialized]
+            private void OnDeserialized(System.Runtime.Serialization.StreamingContext context) { Built = true; }
+        }
+
+        [Fact]
+        public void RecipeFileOfAnotherTypeIsNotBuilt()
+        {
+            string path = Path.Combine(Recipe.GetFilePath().ToString(), "TestOther.rcp");
+            using (Stream stream = File.Create(path))
+            {
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, new NotARecipe());
+            }
+            try
+            {
+                NotARecipe.Built = false;
+                Assert.Null(Recipe.DeserializeRecipeData("TestOther").RecipeTitle);
+                Assert.DoesNotContain(Recipe.DeserializeRecipeData(), r => r == null);
+                Assert.False(NotARecipe.Built);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
         [Fact]
         public void FavoriteIsSavedReadAndDeletedOnce()
         {

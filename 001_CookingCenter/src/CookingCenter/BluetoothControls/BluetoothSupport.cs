@@ -3,9 +3,10 @@
  * BTUtil.dll on background workers, so the caller's thread never waits on the native calls. Search
  * hands the current OnDeviceNameInquiry and OnInquiryCompleted delegates to native code as
  * callbacks and then starts the native search; device names and completion come back through those
- * callbacks. Connect and pair store the name (and pin) in fields that the worker later reads, then
- * pass ANSI copies of them to native code. Every public method returns true at once; the real
- * outcome arrives only through OnBTResult, raised on the worker's thread pool thread.
+ * callbacks. Connect and pair hand the name (and pin) to their own worker, which passes ANSI
+ * copies of them to native code and frees the copies after the call. Every public method returns
+ * true at once; the real outcome arrives only through OnBTResult, raised on the worker's thread
+ * pool thread.
  */
 using System;
 using System.Windows.Controls;
@@ -21,8 +22,8 @@ namespace CookingCenter.BluetoothControls
     public class BluetoothSupport : IBluetoothSupport
     {
         /// <summary>
-        /// Set by ConnectBluetoothHeadset and PairBluetoothHeadset and read later by their workers;
-        /// reset to String.Empty once a worker has used it.
+        /// Set by ConnectBluetoothHeadset and PairBluetoothHeadset; each worker reads the name (and
+        /// pin) it was started with, so a later call can't change or clear an earlier worker's.
         /// </summary>
         private string szHeadsetName = null;
         private string szPinCode = null;
@@ -110,12 +111,13 @@ namespace CookingCenter.BluetoothControls
             ConnectHDWorker.WorkerSupportsCancellation = true;
             ConnectHDWorker.DoWork += new DoWorkEventHandler(ConnectHDWorker_DoWork);
             ConnectHDWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(ConnectHDWorker_RunWorkerCompleted);
-            ConnectHDWorker.RunWorkerAsync();
+            ConnectHDWorker.RunWorkerAsync(HeadsetName);
             return true;
         }
 
         private unsafe void ConnectHDWorker_DoWork(object sender, DoWorkEventArgs e)
         {
+            string szHeadsetName = (string)e.Argument;
             try
             {
                 // A null name passes this check and then throws on Split. The empty catch absorbs
@@ -128,14 +130,12 @@ namespace CookingCenter.BluetoothControls
                     string[] arrHSName = szHeadsetName.Split('[');
                     char* pszHeadsetName = (char*)Marshal.StringToHGlobalAnsi(arrHSName[0].TrimEnd()).ToPointer();
                     bool blnRes = ConnectBTHeadset(pszHeadsetName);
+                    Marshal.FreeHGlobal((IntPtr)pszHeadsetName);
                     if (OnBTResult != null)
                     {
                         OnBTResult(BTActions.CONNECT, blnRes);
                     }
                 }
-                // The name is cleared even when the native call fails, so a worker run without a
-                // new name skips the native call.
-                szHeadsetName = String.Empty;
             }
             catch (Exception)
             {
@@ -155,7 +155,7 @@ namespace CookingCenter.BluetoothControls
             PairHDWorker.WorkerSupportsCancellation = true;
             PairHDWorker.DoWork += new DoWorkEventHandler(PairHDWorker_DoWork);
             PairHDWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(PairHDWorker_RunWorkerCompleted);
-            PairHDWorker.RunWorkerAsync();
+            PairHDWorker.RunWorkerAsync(new string[] { HeadsetName, Pin });
             return true;
         }
 
@@ -165,6 +165,8 @@ namespace CookingCenter.BluetoothControls
 
         private unsafe void PairHDWorker_DoWork(object sender, DoWorkEventArgs e)
         {
+            string szHeadsetName = ((string[])e.Argument)[0];
+            string szPinCode = ((string[])e.Argument)[1];
             try
             {
                 if (szHeadsetName != String.Empty)
@@ -176,12 +178,12 @@ namespace CookingCenter.BluetoothControls
                     char* pszPin = (char*)Marshal.StringToHGlobalAnsi("").ToPointer();
                     if (szPinCode != String.Empty)
                     {
+                        Marshal.FreeHGlobal((IntPtr)pszPin);
                         pszPin = (char*)Marshal.StringToHGlobalAnsi(szPinCode).ToPointer();
                     }
                     bool blnRes = BondBTHeadset(pszHeadsetName, pszPin);
-                    // Unlike the connect path, the name is cleared before the result is raised,
-                    // and only when the name was non-empty.
-                    szHeadsetName = String.Empty;
+                    Marshal.FreeHGlobal((IntPtr)pszHeadsetName);
+                    Marshal.FreeHGlobal((IntPtr)pszPin);
                     if (OnBTResult != null)
                     {
                         OnBTResult(BTActions.PAIR, blnRes);

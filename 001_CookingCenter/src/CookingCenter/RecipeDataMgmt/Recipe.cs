@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
 using System.Text;
@@ -110,6 +111,7 @@ namespace CookingCenter.RecipeDataMgmt
                 {
                     BinaryFormatter objBinFor = new BinaryFormatter();
                     objBinFor.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
+                    objBinFor.Binder = new RecipeDataBinder();
                     data = (RecipeData)(objBinFor.Deserialize(objStream));
                 }
                 catch (Exception)
@@ -139,6 +141,8 @@ namespace CookingCenter.RecipeDataMgmt
                         {
                             BinaryFormatter objBinFor = new BinaryFormatter();
                             objBinFor.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
+                            objBinFor.Binder = new RecipeDataBinder();
+                    objBinFor.Binder = new RecipeDataBinder();
                             objNewData = (RecipeData)(objBinFor.Deserialize(objStream));
                             if (objNewData != null)
                                 lstRecData.Add(objNewData);
@@ -156,6 +160,22 @@ namespace CookingCenter.RecipeDataMgmt
             } //for each file
 
             return lstRecData;
+        }
+
+        /// <summary>
+        /// A recipe file holds one RecipeData, whose fields are strings, bytes and a flag; any other
+        /// type named in a file is refused, so reading a file builds no other object.
+        /// </summary>
+        private sealed class RecipeDataBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                if (typeName == typeof(RecipeData).FullName)
+                {
+                    return typeof(RecipeData);
+                }
+                throw new SerializationException("Unexpected type in recipe file: " + typeName);
+            }
         }
 
         #endregion Recipe Serialize Deserialize

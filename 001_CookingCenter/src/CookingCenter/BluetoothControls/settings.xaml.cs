@@ -206,6 +206,18 @@ namespace CookingCenter.BluetoothControls
             this.uc_ErrorControl.Visibility = Visibility.Collapsed;
         }
 
+        /// <summary>
+        /// Each dialog takes off the handlers of the one before it and then attaches its own, so
+        /// its OK runs only its own handler, once.
+        /// </summary>
+        private void DetachDialogHandlers()
+        {
+            this.uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnOk_Click);
+            this.uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnOkConnect_Click);
+            this.uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnNo_Click);
+            this.uc_ErrorControl.btnNo.Click -= new RoutedEventHandler(btnNo_Click);
+        }
+
         private void lbxHdstTrash_ItemSelected(object sender, ItemSelectedEventArgs e)
         {
             try
@@ -227,6 +239,7 @@ namespace CookingCenter.BluetoothControls
                 this.uc_ErrorControl.btnOk.Visibility = Visibility.Visible;
                 this.uc_ErrorControl.btnNo.Visibility = Visibility.Visible;
                 // OK runs the deletion for DelHeadset, and No only hides the dialog.
+                DetachDialogHandlers();
                 this.uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnOk_Click);
                 this.uc_ErrorControl.btnNo.Click += new RoutedEventHandler(btnNo_Click);
             }
@@ -463,7 +476,7 @@ namespace CookingCenter.BluetoothControls
             String item = (this.lbxPairedHeadsets.Items[this.lbxPairedHeadsets.SelectedIndex]).ToString();
             string[] values = Regex.Split(item, "CookingCenter.SharedControls.CustomizedListBoxItem:", RegexOptions.None);
             HeadsetName = values[1].TrimStart(null);
-            szPairedHeadset = values[1].TrimStart(null);  // to pair and connect
+            szPairedHeadset = string.Empty;  // to pair and connect, once the inquiry reports HeadsetName
             // The chosen name replaces element 0 of the connected list. For example, ["A"] with
             // "B" chosen becomes ["B"] and is rewritten; choosing "A" leaves the file untouched.
             List<String> Headset = Deserialize(true); // Get from Connected headsets
@@ -492,7 +505,8 @@ namespace CookingCenter.BluetoothControls
 
         /// <summary>
         /// Only a successful inquiry proceeds: pairing starts on the UI thread, and an empty target
-        /// name is turned into a connect failure so the error dialog appears.
+        /// name is turned into a connect failure so the error dialog appears. A failed inquiry
+        /// reports a failure too, which restores the panel.
         /// </summary>
         private void m_BluetoothSupport_OnInquiryCompleted(bool status)
         {
@@ -509,6 +523,10 @@ namespace CookingCenter.BluetoothControls
                             m_BluetoothSupport_OnBTResult(BluetoothSupport.BTActions.CONNECT, false);
                         }
                   }));
+            }
+            else
+            {
+                m_BluetoothSupport_OnBTResult(BluetoothSupport.BTActions.SEARCH, false);
             }
         }
 
@@ -533,8 +551,8 @@ namespace CookingCenter.BluetoothControls
 
         /// <summary>
         /// Drives the chain: pair success starts the connect, and connect success shows the success
-        /// dialog. Any failure, whether from pair or connect, shows the failure dialog, whose OK
-        /// runs btnOk_Click for the current DelHeadset. Every result ends by raising
+        /// dialog. Any failure, whether from search, pair or connect, shows the failure dialog, whose
+        /// OK only hides it. Every result ends by raising
         /// OnUpdateLLConnectDelegate.
         /// </summary>
         void m_BluetoothSupport_OnBTResult(BluetoothSupport.BTActions action, bool status)
@@ -561,6 +579,7 @@ namespace CookingCenter.BluetoothControls
                         this.uc_ErrorControl.btnOk.Visibility = Visibility.Visible;
                         this.uc_ErrorControl.btnNo.Visibility = Visibility.Collapsed;
                         this.uc_ErrorControl.Open(Application.Current.Resources["str_ConnectionSuccess"].ToString());
+                        DetachDialogHandlers();
                         this.uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnOkConnect_Click);
                     }));                    
                 }
@@ -577,7 +596,8 @@ namespace CookingCenter.BluetoothControls
                     this.uc_ErrorControl.btnOk.Visibility = Visibility.Visible;
                     this.uc_ErrorControl.btnNo.Visibility = Visibility.Collapsed;
                     this.uc_ErrorControl.Open(Application.Current.Resources["str_ConnFail"].ToString());
-                    this.uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnOk_Click);
+                    DetachDialogHandlers();
+                    this.uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnNo_Click);
                 }));
             }
             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(delegate()

@@ -2,8 +2,9 @@
  * Drives a three-column recipe browser. Choosing a category in the left list shows that category's
  * picture and fills the middle list with its recipe titles. Choosing a recipe fills the right list
  * with its ingredients and directions. Both loads run on BackgroundWorker threads and send every
- * UI change back through Dispatcher.Invoke. The CategoryName and RecipeTitle fields carry the
- * choice to each worker, and each worker's completion handler clears its field. The static
+ * UI change back through Dispatcher.Invoke. Each worker is handed its category or title, and only
+ * the latest worker of each kind may change the lists, so an earlier one that is still running
+ * adds nothing. The static
  * SelCategory and SelTitle hold the current choice, the control follows two static refresh events
  * only while loaded, and a static event lets a double-tapped recipe ask for the large view.
  */
@@ -60,15 +61,21 @@ namespace CookingCenter.MainLayoutControls
         /// </summary>
         public static string SelCategory = string.Empty;
         /// <summary>
-        /// Category handed to worker_DoWork. It is set just before that worker starts and emptied
-        /// in its completion handler.
+        /// Category of the latest recipe list load, which worker_DoWork is handed. It is set just
+        /// before that worker starts and emptied in its completion handler.
         /// </summary>
         private string CategoryName = string.Empty;
         /// <summary>
-        /// Recipe title handed to worker_RcpContentDoWork. It is set by PopulateRecipeContent and
-        /// emptied when that worker completes.
+        /// Title of the latest recipe content load, which worker_RcpContentDoWork is handed. It is
+        /// set by PopulateRecipeContent and emptied when that worker completes.
         /// </summary>
         private string RecipeTitle = string.Empty;
+        /// <summary>
+        /// The latest recipe list and recipe content workers; a worker that is no longer the latest
+        /// leaves the lists alone.
+        /// </summary>
+        private BackgroundWorker recipeListWorker;
+        private BackgroundWorker recipeContentWorker;
 
         public InteractiveLayout()
         {
@@ -297,15 +304,20 @@ namespace CookingCenter.MainLayoutControls
 
             // Start the asynchronus operation to get the recipe list based on category
             BackgroundWorker worker = new BackgroundWorker();
+            recipeListWorker = worker;
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
             // DoWork runs on a thread-pool thread. RunWorkerCompleted comes back on the UI thread
             // because the worker is created there.
-            worker.RunWorkerAsync();
+            worker.RunWorkerAsync(category);
         }
 
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (sender != recipeListWorker)
+            {
+                return;
+            }
             try
             {
                 // Clearing CategoryName only here keeps it set for the whole DoWork run.
@@ -351,6 +363,7 @@ namespace CookingCenter.MainLayoutControls
         /// </summary>
         private void worker_DoWork(object sender, DoWorkEventArgs e)
         {
+            string CategoryName = (string)e.Argument;
             try
             {
                 // This runs off the UI thread, so every change to controls, or to RcpTitle which a
@@ -361,12 +374,19 @@ namespace CookingCenter.MainLayoutControls
                 {
                     Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                                     {
-                                        imgFood.Source = categoryPicture;
+                                        if (sender == recipeListWorker)
+                                        {
+                                            imgFood.Source = categoryPicture;
+                                        }
                                     }));
                 }
 
                 Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                                     {
+                                        if (sender != recipeListWorker)
+                                        {
+                                            return;
+                                        }
                                         if (RcpTitle != null)
                                         {
                                             // The existing collection is reused so the list's
@@ -394,15 +414,25 @@ namespace CookingCenter.MainLayoutControls
                         // tap asks for the large view.
                         Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
+                            if (sender != recipeListWorker)
+                            {
+                                return;
+                            }
 
                             CustomizedListBoxItem listBoxItem = new CustomizedListBoxItem();
                             listBoxItem.Content = RcpData.RecipeTitle;
                             listBoxItem.PreviewMouseUp += new MouseButtonEventHandler(RecipelistBoxItem_PreviewMouseUp);
                             listBoxItem.PreviewMouseDoubleClick += listBoxItem_PreviewMouseDoubleClick;
-                            // Detaches the tap handler when the item leaves the visual tree.
+                            // Detaches the tap handler when the item leaves the visual tree, and
+                            // attaches it again, once, whenever the item comes back.
                             listBoxItem.Unloaded += (s, re) =>
                             {
                                 listBoxItem.PreviewMouseUp -= RecipelistBoxItem_PreviewMouseUp;
+                            };
+                            listBoxItem.Loaded += (s, re) =>
+                            {
+                                listBoxItem.PreviewMouseUp -= RecipelistBoxItem_PreviewMouseUp;
+                                listBoxItem.PreviewMouseUp += RecipelistBoxItem_PreviewMouseUp;
                             };
 
                             RcpTitle.Add(listBoxItem);
@@ -447,13 +477,15 @@ namespace CookingCenter.MainLayoutControls
 
             // Start the asynchronus operation to get the recipe content
             BackgroundWorker worker = new BackgroundWorker();
+            recipeContentWorker = worker;
             worker.DoWork += new DoWorkEventHandler(worker_RcpContentDoWork);
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RcpContentRunWorkerCompleted);
-            worker.RunWorkerAsync();
+            worker.RunWorkerAsync(RcpTitle);
         }
 
         private void worker_RcpContentDoWork(object sender, DoWorkEventArgs e)
         {
+            string RecipeTitle = (string)e.Argument;
             // With no title there is nothing to load. The completion handler still runs and clears
             // RecipeTitle.
             if (string.IsNullOrEmpty(RecipeTitle))
@@ -471,6 +503,10 @@ namespace CookingCenter.MainLayoutControls
 
                 Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                 {
+                    if (sender != recipeContentWorker)
+                    {
+                        return;
+                    }
                     CustomizedListBoxItem listBoxItem = new CustomizedListBoxItem(true, false);
                     listBoxItem.Content = Application.Current.Resources["str_Ingredients"].ToString();
                     lbxIngradients.Items.Add(listBoxItem);
@@ -495,8 +531,7 @@ namespace CookingCenter.MainLayoutControls
 
         void worker_RcpContentRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Emptied after each load, so a worker started later without a new title returns at
-            // once.
+            // Emptied after each load; each worker reads the title it was started with.
             RecipeTitle = string.Empty;
         }
 
@@ -519,6 +554,7 @@ namespace CookingCenter.MainLayoutControls
         /// </summary>
         private void grdGoToWelcomeScreen_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
+            uc_WelcomeScreen.onCancel -= uc_WelcomeScreen_onCancel;
             uc_WelcomeScreen.onCancel += uc_WelcomeScreen_onCancel;
 
             uc_WelcomeScreen.Visibility = System.Windows.Visibility.Visible;

@@ -155,8 +155,8 @@ namespace CookingCenter.MainLayoutControls
         #endregion
 
         /// <summary>
-        /// Category whose recipes are currently listed; PopulateRecipes sets it, the background
-        /// loader filters by it and btnOk_Click deletes from it.
+        /// Category whose recipes are currently listed; PopulateRecipes sets it and hands it to the
+        /// background loader, and btnOk_Click deletes from it.
         /// </summary>
         string CategoryName = string.Empty;
         /// <summary>
@@ -447,11 +447,13 @@ namespace CookingCenter.MainLayoutControls
             {
                 chbVoiceCommands.IsChecked = false;
 
-                // Created lazily and reused; every creation path attaches
-                // m_BluetoothSupport_OnBTResult so the outcome reaches the UI.
+                // Created lazily and reused; every creation path attaches all three handlers, so
+                // a later Connect's search and the outcome reach the UI.
                 if (m_BluetoothSupport == null)
                 {
                     m_BluetoothSupport = new BluetoothSupport();
+                    m_BluetoothSupport.OnDeviceNameInquiry += new BluetoothSupport.ProcessDeviceNameInquiry(m_BluetoothSupport_OnDeviceNameInquiry);
+                    m_BluetoothSupport.OnInquiryCompleted += new BluetoothSupport.ProcessInquiryCompleted(m_BluetoothSupport_OnInquiryCompleted);
                     m_BluetoothSupport.OnBTResult += new BluetoothSupport.ProcessBTResult(m_BluetoothSupport_OnBTResult);
                 }
 
@@ -469,8 +471,8 @@ namespace CookingCenter.MainLayoutControls
 
         /// <summary>
         /// Feeds a connection status from the settings screen into the path a live result takes:
-        /// true goes through m_BluetoothSupport_OnBTResult, which asks m_BluetoothSupport to
-        /// connect szPairedHeadset and shows the connected state.
+        /// it goes through m_BluetoothSupport_OnBTResult as a CONNECT result, which shows the
+        /// connected state for true and the disconnected state for false.
         /// </summary>
         void settings_OnUpdateLLConnectDelegate(bool status)
         {
@@ -661,7 +663,8 @@ namespace CookingCenter.MainLayoutControls
 
         /// <summary>
         /// Starts the busy indicator, then disconnects only if a headset is stored; the indicator
-        /// is stopped when the DISCONNECT result arrives through m_BluetoothSupport_OnBTResult.
+        /// is stopped when the DISCONNECT result arrives through m_BluetoothSupport_OnBTResult,
+        /// or at once when none is stored.
         /// </summary>
         private void btnDisconnect_Click(object sender, RoutedEventArgs e)
         {
@@ -684,6 +687,8 @@ namespace CookingCenter.MainLayoutControls
                     if (m_BluetoothSupport == null)
                     {
                         m_BluetoothSupport = new BluetoothSupport();
+                        m_BluetoothSupport.OnDeviceNameInquiry += new BluetoothSupport.ProcessDeviceNameInquiry(m_BluetoothSupport_OnDeviceNameInquiry);
+                        m_BluetoothSupport.OnInquiryCompleted += new BluetoothSupport.ProcessInquiryCompleted(m_BluetoothSupport_OnInquiryCompleted);
                         m_BluetoothSupport.OnBTResult += new BluetoothSupport.ProcessBTResult(m_BluetoothSupport_OnBTResult);
                     }
 
@@ -695,14 +700,19 @@ namespace CookingCenter.MainLayoutControls
             }
             else
             {
-                // With no stored headset the connected controls are shown.
-                btnDisconnect.Visibility = Visibility.Visible;     // Make Disconnect button visible
-                imgTick.Visibility = Visibility.Visible;		//Tick image should appear			
-                imgActive.Visibility = Visibility.Visible;		//Bluetooth green image should appear
+                // With no stored headset nothing is connected: the busy indicator stops and the
+                // disconnected controls are shown.
+                this.Cursor = Cursors.Arrow;    // Reset Busy Indicator
+                BusyWaitIndicator.StopAnimation();
+                BusyWaitIndicator.Visibility = Visibility.Collapsed;
 
-                btnConnect.Visibility = Visibility.Collapsed;     // Make Connect button hidden
-                imgInactive.Visibility = Visibility.Collapsed;		//Regular Bluetooth image should not appear
-                imgCross.Visibility = Visibility.Collapsed;		//Cross gif should not appear
+                btnDisconnect.Visibility = Visibility.Collapsed;     // Make Disconnect button hidden
+                imgTick.Visibility = Visibility.Collapsed;		//Tick image should not appear
+                imgActive.Visibility = Visibility.Collapsed;		//Bluetooth green image should not appear
+
+                btnConnect.Visibility = Visibility.Visible;     // Make Connect button visible
+                imgInactive.Visibility = Visibility.Visible;		//Regular Bluetooth image should appear
+                imgCross.Visibility = Visibility.Visible;		//Cross gif should appear
             }
         }
 
@@ -735,7 +745,7 @@ namespace CookingCenter.MainLayoutControls
 
         /// <summary>
         /// After a successful inquiry, pairs with the remembered headset, or reports a failed
-        /// CONNECT when it was not seen. An inquiry reported as unsuccessful is not handled here.
+        /// CONNECT when it was not seen or the inquiry itself failed.
         /// </summary>
         void m_BluetoothSupport_OnInquiryCompleted(bool status)
         {
@@ -752,6 +762,10 @@ namespace CookingCenter.MainLayoutControls
                         m_BluetoothSupport_OnBTResult(BluetoothSupport.BTActions.CONNECT, false);
                     }
                 }));
+            }
+            else
+            {
+                m_BluetoothSupport_OnBTResult(BluetoothSupport.BTActions.CONNECT, false);
             }
         }
 
@@ -774,7 +788,7 @@ namespace CookingCenter.MainLayoutControls
             {
                 szPairedHeadset = string.Empty;
 
-                // Only the call that creates the BluetoothSupport object attaches these handlers;
+                // Whichever call creates the BluetoothSupport object attaches these handlers;
                 // later calls reuse the existing object.
                 if (m_BluetoothSupport == null)
                 {
@@ -790,6 +804,9 @@ namespace CookingCenter.MainLayoutControls
             else
             {
                 // Incase headset not selected and pressed Connect then change bluetooth button states
+                this.Cursor = Cursors.Arrow;    // Reset Busy Indicator
+                BusyWaitIndicator.StopAnimation();
+                BusyWaitIndicator.Visibility = Visibility.Collapsed;
                 btnConnect.Visibility = Visibility.Visible;     // Make Connect button visible
                 imgInactive.Visibility = Visibility.Visible;    //Regular Blutooth image should appear
                 imgCross.Visibility = Visibility.Visible;		//Cross gif should appear
@@ -1047,6 +1064,7 @@ namespace CookingCenter.MainLayoutControls
         void RecipeBrowser_OnExtractReceipeData(String Ingredients, String Directions, String Title)
         {
             uc_ReceipeBrowser.Visibility = Visibility.Collapsed;
+            uc_AddNewReciepe.onCancel -= new AddNewReciepe.cancel(uc_AddNewReciepe_onCancel);
             uc_AddNewReciepe.onCancel += new AddNewReciepe.cancel(uc_AddNewReciepe_onCancel);
             uc_AddNewReciepe.Visibility = Visibility.Visible;
             uc_AddNewReciepe.PopulateExtractedRecipe(Ingredients, Directions, Title);
@@ -1204,6 +1222,7 @@ namespace CookingCenter.MainLayoutControls
 
         private void brdInner_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
+            uc_SpeechPopout.onCancel -= new SpeechPopout.cancel(uc_SpeechPopout_onCancel);
             uc_SpeechPopout.onCancel += new SpeechPopout.cancel(uc_SpeechPopout_onCancel);
             uc_SpeechPopout.Visibility = Visibility.Visible;
         }
@@ -1232,6 +1251,8 @@ namespace CookingCenter.MainLayoutControls
                                 IsChecked = false;
                         })));
 
+                    // Setup and teardown take turns, so neither meets the engines half built.
+                    lock (speechLock)
                     if (IsChecked)
                     {
                         InitializeSynthesizer();
@@ -1521,7 +1542,14 @@ namespace CookingCenter.MainLayoutControls
                     // A negative rate speaks slower than the default of 0, on the synthesizer's
                     // scale of -10 to 10.
                     SpeechSynth.Rate = -3;
-                    SpeechSynth.SelectVoice("Microsoft Anna");
+                    // Where that voice is not installed, the default voice reads.
+                    try
+                    {
+                        SpeechSynth.SelectVoice("Microsoft Anna");
+                    }
+                    catch (Exception)
+                    {
+                    }
                     SpeechSynth.SpeakCompleted += new EventHandler<System.Speech.Synthesis.SpeakCompletedEventArgs>(SpeechSynth_SpeakCompleted);
                     iSpeechIndex = 0;
                     // The capacity is only a hint: the fragment count can exceed the row count
@@ -1583,6 +1611,7 @@ namespace CookingCenter.MainLayoutControls
                 // on the box state alone.
                 IsUserSpeechOff = false;
 
+                lock (speechLock)
                 if (IsVoiceOn)
                 {
                     //re-start speech engine
@@ -1622,6 +1651,11 @@ namespace CookingCenter.MainLayoutControls
 
         private SpeechSupport m_SpeechSupport;
         /// <summary>
+        /// Held while the speech worker builds the engines and while the teardown worker disposes
+        /// them.
+        /// </summary>
+        private readonly object speechLock = new object();
+        /// <summary>
         /// Fragments read aloud in order, ingredients then directions; null whenever speech has
         /// been torn down.
         /// </summary>
@@ -1656,6 +1690,7 @@ namespace CookingCenter.MainLayoutControls
             if (ProbePlatform.IsSpeech)
                 RaiseTurnOffSpeech();
 
+            uc_ManageCategories.onCancel -= new ManageCategories.cancel(uc_ManageCategories_onCancel);
             uc_ManageCategories.onCancel += new ManageCategories.cancel(uc_ManageCategories_onCancel);
             uc_ManageCategories.Visibility = Visibility.Visible;
         }
@@ -1669,6 +1704,7 @@ namespace CookingCenter.MainLayoutControls
             if (ProbePlatform.IsSpeech)
                 RaiseTurnOffSpeech();
 
+            uc_AddNewReciepe.onCancel -= new AddNewReciepe.cancel(uc_AddNewReciepe_onCancel);
             uc_AddNewReciepe.onCancel += new AddNewReciepe.cancel(uc_AddNewReciepe_onCancel);
             uc_AddNewReciepe.Visibility = Visibility.Visible;
 
@@ -1682,6 +1718,7 @@ namespace CookingCenter.MainLayoutControls
                 RaiseTurnOffSpeech();
 
                 uc_Setting.Visibility = Visibility.Visible;
+                uc_Setting.onCancel -= new BluetoothControls.settings.cancel(uc_Setting_onCancel);
                 uc_Setting.onCancel += new BluetoothControls.settings.cancel(uc_Setting_onCancel);
 
         }
@@ -1696,6 +1733,7 @@ namespace CookingCenter.MainLayoutControls
             if (ProbePlatform.IsSpeech)
                 RaiseTurnOffSpeech();
 
+            uc_ReceipeBrowser.onCancel -= new ReceipeBrowser.cancel(uc_ReceipeBrowser_onCancel);
             uc_ReceipeBrowser.onCancel += new ReceipeBrowser.cancel(uc_ReceipeBrowser_onCancel);
             uc_ReceipeBrowser.Visibility = Visibility.Visible;
         }
@@ -1713,6 +1751,7 @@ namespace CookingCenter.MainLayoutControls
             if (ProbePlatform.IsSpeech)
                 RaiseTurnOffSpeech();
 
+            uc_AddNewReciepe.onCancel -= new AddNewReciepe.cancel(uc_AddNewReciepe_onCancel);
             uc_AddNewReciepe.onCancel += new AddNewReciepe.cancel(uc_AddNewReciepe_onCancel);
             uc_AddNewReciepe.Visibility = Visibility.Visible;
 
@@ -1753,6 +1792,10 @@ namespace CookingCenter.MainLayoutControls
             }
         }
         public ObservableCollection<CustomizedListBoxItem> recipeListData;
+        /// <summary>
+        /// The latest recipe list worker; one that is no longer the latest leaves the list alone.
+        /// </summary>
+        private BackgroundWorker recipeListWorker;
 
         /// <summary>
         /// Remembers the category, empties the bound collection at once, then fills it on a
@@ -1771,9 +1814,10 @@ namespace CookingCenter.MainLayoutControls
             lbxRcpList.ItemsSource = RecipeListData;
 
             BackgroundWorker worker = new BackgroundWorker();
+            recipeListWorker = worker;
             worker.DoWork += new DoWorkEventHandler(worker_DoWork);
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
-            worker.RunWorkerAsync();
+            worker.RunWorkerAsync(category);
         }
 
         /// <summary>
@@ -1782,6 +1826,9 @@ namespace CookingCenter.MainLayoutControls
         /// </summary>
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (sender != recipeListWorker)
+                return;
+
             if (lbxRcpList.Items.Count > 0)
                 (lbxRcpList.Items[lbxRcpList.Items.Count - 1] as CustomizedListBoxItem).IsLastItem = true;
 
@@ -1790,20 +1837,21 @@ namespace CookingCenter.MainLayoutControls
         }
 
         /// <summary>
-        /// Loads every stored recipe and keeps those whose category equals CategoryName; an empty
-        /// CategoryName lists nothing. Each recipe becomes a small XML document whose root holds
+        /// Loads every stored recipe and keeps those whose category equals the category the worker
+        /// was started with; an empty one lists nothing. Each recipe becomes a small XML document whose root holds
         /// RecipeTitle, PrepTime, CookTime and Serves attributes and serves as the row's
         /// DataContext. UI work goes through synchronous Dispatcher.Invoke, so each row is added
         /// before the loop moves on.
         /// </summary>
         void worker_DoWork(object sender, DoWorkEventArgs e)
         {
+            string CategoryName = (string)e.Argument;
             try
             {
             Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() =>
             {
                     BitmapImage imgsource = GetCategoryPicture(CategoryName);
-                    if (imgsource != null)
+                    if (imgsource != null && sender == recipeListWorker)
                         RcpListViewImg.Source = imgsource;
             }));
 
@@ -1887,6 +1935,9 @@ namespace CookingCenter.MainLayoutControls
                         // still belong to the current iteration.
                         lbxRcpList.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate
                         {
+                            if (sender != recipeListWorker)
+                                return;
+
                             foreach (XmlNode node in doc.ChildNodes)
                             {
                                 // The declaration node has non-empty text, while the root carries
@@ -1946,8 +1997,8 @@ namespace CookingCenter.MainLayoutControls
         /// Builds a thumbnail decoded at 100 by 100 from the image file named in the category's
         /// settings, in the recipes image folder under the common application data folder, and
         /// freezes it so it can be shared across threads. When the category has no image name, the
-        /// category list is rewritten instead and an uninitialized BitmapImage is returned; the
-        /// method never returns null.
+        /// category list is rewritten instead and null is returned, so callers keep the picture
+        /// they show.
         /// </summary>
         public static BitmapImage GetCategoryPicture(string CategoryName)
         {
@@ -1967,6 +2018,7 @@ namespace CookingCenter.MainLayoutControls
             else
             {
                 Category_ConvertToCulture();
+                imgsource = null;
             }
 
             return imgsource;
@@ -2081,7 +2133,9 @@ namespace CookingCenter.MainLayoutControls
                 uc_ErrorControl.tblExample.Text = "";
                 uc_ErrorControl.btnOk.Visibility = Visibility.Visible;
                 uc_ErrorControl.btnNo.Visibility = Visibility.Visible;
+                uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnOk_Click);
                 uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnOk_Click);
+                uc_ErrorControl.btnNo.Click -= new RoutedEventHandler(btnNo_Click);
                 uc_ErrorControl.btnNo.Click += new RoutedEventHandler(btnNo_Click);
             }
             catch (Exception)

@@ -162,8 +162,17 @@ namespace CookingCenter.ManageRecipeControls
             data.Ingredients = FromLines(txtIngredients.Text);
             data.Directions = FromLines(txtDirections.Text);
 
-            // AddRecipe cleans the title in place, so the stored name is read back from data.
-            new Recipe().AddRecipe(data);
+            // AddRecipe cleans the title in place, so the stored name is read back from data. A
+            // recipe that could not be written is reported, and a renamed one keeps its old file.
+            try
+            {
+                new Recipe().AddRecipe(data);
+            }
+            catch (Exception)
+            {
+                ShowMessage("str_ErrSaveRecipe");
+                return;
+            }
 
             // A renamed recipe leaves its old file behind; a change of case alone names the same
             // file on Windows, which must not be deleted. DeleteRecipe reports the category whose
@@ -226,6 +235,7 @@ namespace CookingCenter.ManageRecipeControls
             uc_ErrorControl.tblExample.Visibility = Visibility.Collapsed;
             uc_ErrorControl.btnOk.Visibility = Visibility.Visible;
             uc_ErrorControl.btnNo.Visibility = Visibility.Collapsed;
+            uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnOk_Click);
             uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnOk_Click);
         }
 

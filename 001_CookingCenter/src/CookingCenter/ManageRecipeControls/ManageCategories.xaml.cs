@@ -51,8 +51,8 @@ namespace CookingCenter.ManageRecipeControls
         public delegate void UpdateCategoryDelegate(string CategoryName, bool IsEdit);
 
         /// <summary>
-        /// Shared by all instances; holds the trimmed name captured by Edit until Save clears it,
-        /// and while it is set Populate leaves that category out.
+        /// Shared by all instances; holds the trimmed name captured by Edit until Save or Cancel
+        /// clears it, and while it is set Populate leaves that category out.
         /// </summary>
         static private string szOldCategoryName = string.Empty;
         static private string szOldImgName = string.Empty;
@@ -272,19 +272,20 @@ namespace CookingCenter.ManageRecipeControls
             }
             _settings.Category = txtNewCategory.Text.Trim();
             string ImagePath = string.Empty;
-            // With no picture chosen, the first item in the picture list is used.
+            // With no picture chosen, the first item in the picture list is used; with no picture
+            // in the list at all, the category is stored without one.
             if (lbxCategoryPics.SelectedIndex >= 0)
             {
                 ImagePath = lbxCategoryPics.Items[lbxCategoryPics.SelectedIndex].ToString();
             }
-            else
+            else if (lbxCategoryPics.Items.Count > 0)
             {
                 ImagePath = lbxCategoryPics.Items[0].ToString();
             }
             string[] spl = Regex.Split(ImagePath, "Images/");
             // Only the file name after "Images/" is stored, which is the same form that the
             // item-selected handler and Save compare and write.
-            _settings.CategoryImage = spl[1];
+            _settings.CategoryImage = spl.Length > 1 ? spl[1] : null;
             // The serializer is refreshed before the new entry is written, which is the same order
             // that Populate and Save follow.
             RecipeUpdateList.UpdateSerializer();
@@ -356,6 +357,7 @@ namespace CookingCenter.ManageRecipeControls
                 uc_ErrorControl.tblExample.Visibility = Visibility.Visible;
                 uc_ErrorControl.btnOk.Visibility = Visibility.Visible;
                 uc_ErrorControl.btnNo.Visibility = Visibility.Collapsed;
+                uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnOk_Click);
                 uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnOk_Click);
             }
             else if (CheckDuplicate(CategName))
@@ -366,6 +368,7 @@ namespace CookingCenter.ManageRecipeControls
                 uc_ErrorControl.tblExample.Visibility = Visibility.Visible;
                 uc_ErrorControl.btnOk.Visibility = Visibility.Visible;
                 uc_ErrorControl.btnNo.Visibility = Visibility.Collapsed;
+                uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnOk_Click);
                 uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnOk_Click);
             }
             return bFlag;
@@ -399,9 +402,11 @@ namespace CookingCenter.ManageRecipeControls
         /// <param name="e"></param>
         private void brdCancel_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // Enables the category list again, since Edit disables it, and then returns the screen
-            // to the Edit and Add buttons.
+            // Enables the category list again, since Edit disables it, drops the name an Edit
+            // held, so Populate lists that category again, and then returns the screen to the
+            // Edit and Add buttons.
             lbxFoodCategories.IsEnabled = true;
+            szOldCategoryName = string.Empty;
             Storyboard fadeIn1 = FindResource("FadeIn") as Storyboard;
             if (fadeIn1 != null)
                 fadeIn1.Begin(grdAddEdit, true);
@@ -441,6 +446,7 @@ namespace CookingCenter.ManageRecipeControls
                 uc_ErrorControl.tblExample.Visibility = Visibility.Collapsed;
                 uc_ErrorControl.btnOk.Visibility = Visibility.Visible;
                 uc_ErrorControl.btnNo.Visibility = Visibility.Collapsed;
+                uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnOkSelectCategory_Click);
                 uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnOkSelectCategory_Click);
 
                 return;
@@ -538,6 +544,8 @@ namespace CookingCenter.ManageRecipeControls
         /// <param name="e"></param>
         private void btnDoneCategory_Click(object sender, RoutedEventArgs e)
         {
+            // An Edit left unsaved is dropped, as Cancel drops it.
+            brdCancel_PreviewMouseLeftButtonUp(null, null);
             if (null != onCancel)
             {
                 onCancel(this);
@@ -626,8 +634,8 @@ namespace CookingCenter.ManageRecipeControls
         // ------------------------------------------------------------------------ 
         private void UpdateRecipeCategory(string szOldCategoryName, string szNewCategoryName, string UpdateCatPic)
         {
-            // The worker reads these fields, not arguments, and its completion handler clears them
-            // once the recipes are done.
+            // The worker is handed its own copy of the names, so a second rename saved before it
+            // finishes can't change them; its completion handler clears these fields.
             szRcpNewCatName = szNewCategoryName;
             szRcpOldCatName = szOldCategoryName;
             szRcpNewImgName = UpdateCatPic;
@@ -635,7 +643,7 @@ namespace CookingCenter.ManageRecipeControls
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(worker_UpdateRcpCategoryDoWork);
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_UpdateRcpCategoryRunWorkerCompleted);
-            worker.RunWorkerAsync();
+            worker.RunWorkerAsync(new string[] { szOldCategoryName, szNewCategoryName, UpdateCatPic });
         }
 
         // ------------------------------------------------------------------------
@@ -655,6 +663,9 @@ namespace CookingCenter.ManageRecipeControls
         // ------------------------------------------------------------------------
         private void worker_UpdateRcpCategoryDoWork(object sender, DoWorkEventArgs e)
         {
+            string szRcpOldCatName = ((string[])e.Argument)[0];
+            string szRcpNewCatName = ((string[])e.Argument)[1];
+            string szRcpNewImgName = ((string[])e.Argument)[2];
             // With either name empty there is nothing to match or write, so the worker stops at
             // once.
             if (string.IsNullOrEmpty(szRcpOldCatName) || string.IsNullOrEmpty(szRcpNewCatName))

@@ -147,6 +147,10 @@ namespace CookingCenter.ManageRecipeControls
       tgbtnClipboard.Checked -= new RoutedEventHandler(tgbtnClipboard_Checked);
       tgbtnClipboard.Unchecked -= new RoutedEventHandler(tgbtnClipboard_Unchecked);
       btnCloseClipboard.Click -= new RoutedEventHandler(btnCloseClipboard_Click);
+      btnCancelNewRecipe.Click -= new RoutedEventHandler(btnCancelNewRecipe_Click);
+      btnCreateNewRecipe.Click -= new RoutedEventHandler(btnCreateNewRecipe_Click);
+      ExpanderIngredients.Expanded -= new RoutedEventHandler(ExpanderIngredients_Expanded);
+      ExpanderMethod.Expanded -= new RoutedEventHandler(ExpanderMethod_Expanded);
       if (ProbePlatform.IsSpeech)
       {
         btnExtractRecipe.Click -= new RoutedEventHandler(btnExtractRecipe_Checked);
@@ -424,6 +428,7 @@ namespace CookingCenter.ManageRecipeControls
     /// </summary>
     private void btnSelClock_Click(object sender, RoutedEventArgs e)
     {
+      uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnSelClock_Click);
       // hide the error message
       uc_ErrorControl.Visibility = Visibility.Hidden;
       // we are visible
@@ -461,8 +466,9 @@ namespace CookingCenter.ManageRecipeControls
     /// </summary>
     private void LoadPartnerRecipeList()
     {
-      // Builds the single partner entry, labelled from resources. Clicking it shows the time
-      // selector instead of the partner browser.
+      // Builds the single partner entry, labelled from resources, in place of the one an earlier
+      // load built. Clicking it shows the time selector instead of the partner browser.
+      lbxPartnerList.Items.Clear();
       CustomizedListBoxItem cusitem = new CustomizedListBoxItem();
       cusitem.Content = Application.Current.Resources["str_DinnerCountdown"].ToString();
       cusitem.PreviewMouseUp += new MouseButtonEventHandler(MyRcpPartnerSite_PreviewMouseUp);
@@ -646,6 +652,7 @@ namespace CookingCenter.ManageRecipeControls
     /// </summary>
     private void btnNoClipboard_Click(object sender, RoutedEventArgs e)
     {
+      uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnNoClipboard_Click);
       // hide the error message
       uc_ErrorControl.Visibility = Visibility.Hidden;
       webGrid.Visibility = Visibility.Visible;
@@ -1225,16 +1232,13 @@ namespace CookingCenter.ManageRecipeControls
     {
       try
       {
-        // There is no else here, so in partner mode the hosted browser also moves forward when it
-        // has forward history.
-        if (IsPartnerVisible)
+        // As with back: in partner mode with results showing only the partner browser moves
+        // forward, and otherwise the hosted browser does if it has forward history.
+        if (IsPartnerVisible && (wbsMyRecipes.Visibility) == Visibility.Visible)
         {
-          if ((wbsMyRecipes.Visibility) == Visibility.Visible)
-          {
-            wbsMyRecipes.GoForward();
-          }
+          wbsMyRecipes.GoForward();
         }
-        if (webBrowser.CanGoForward)
+        else if (webBrowser.CanGoForward)
         {
           webBrowser.GoForward();
         }
@@ -1373,9 +1377,12 @@ namespace CookingCenter.ManageRecipeControls
         {
           informationStatusBarItem.Text = string.Empty;
         }
-        // The status shows the label followed by the url.
-        string sUri = (e.Uri != null) ? " " + e.Uri : "";
-        informationStatusBarItem.Text = Application.Current.Resources["str_NavigatedTo"].ToString() + sUri;
+        else
+        {
+          // The status shows the label followed by the url.
+          string sUri = (e.Uri != null) ? " " + e.Uri : "";
+          informationStatusBarItem.Text = Application.Current.Resources["str_NavigatedTo"].ToString() + sUri;
+        }
       }
       catch (System.Exception) { }
     }

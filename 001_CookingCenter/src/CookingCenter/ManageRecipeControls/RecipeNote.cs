@@ -49,6 +49,12 @@ namespace CookingCenter.ManageRecipeControls
         private void RecipeNote_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             SaveCancelBtns.Visibility = System.Windows.Visibility.Visible;
+            // Every press attaches them, so each is first taken off and then runs once.
+            rbtnText.Checked -= new RoutedEventHandler(rbtnText_Checked);
+            rdbHpMarkerPen.Checked -= new RoutedEventHandler(rdbHpMarkerPen_Checked);
+            rbtnEraser.Checked -= new RoutedEventHandler(rbtnEraser_Checked);
+            btnSave.Click -= new RoutedEventHandler(btnSave_Click);
+            btnClear.Click -= new RoutedEventHandler(btnClear_Click);
             rbtnText.Checked += new RoutedEventHandler(rbtnText_Checked);
             rdbHpMarkerPen.Checked += new RoutedEventHandler(rdbHpMarkerPen_Checked);
             rbtnEraser.Checked += new RoutedEventHandler(rbtnEraser_Checked);
@@ -201,8 +207,8 @@ namespace CookingCenter.ManageRecipeControls
             {
                 return;
             }
-            // The buttons are hidden before the attempt, so they stay hidden even when saving
-            // throws; the next press inside the panel shows them again.
+            // The buttons are hidden before the attempt and shown again when saving throws, so
+            // they stay hidden only once the note is saved.
             SaveCancelBtns.Visibility = System.Windows.Visibility.Hidden;
             try
             {
@@ -210,17 +216,18 @@ namespace CookingCenter.ManageRecipeControls
                 TextBox txtCtrNoteText = (TextBox)lstItemNotes.Template.FindName("CtrNoteText", lstItemNotes);
                 rcpData.NoteText = txtCtrNoteText.Text.ToString();
 
-                // The strokes are written to memory in the stroke format, and the stream's buffer
-                // becomes the stored note ink that the view event later reads back.
+                // The strokes are written to memory in the stroke format, and the bytes written
+                // become the stored note ink that the view event later reads back.
                 var ms = new System.IO.MemoryStream();
                 inkCanvas.Strokes.Save(ms);
-                rcpData.NoteInk = ms.GetBuffer();
+                rcpData.NoteInk = ms.ToArray();
 
                 Recipe onRecipe = new Recipe();
                 onRecipe.AddRecipe(rcpData);
             }
             catch (Exception)
             {
+                SaveCancelBtns.Visibility = System.Windows.Visibility.Visible;
             }
         }
         private void btnClear_Click(object sender, RoutedEventArgs e)
@@ -232,6 +239,8 @@ namespace CookingCenter.ManageRecipeControls
             uc_ErrorControl.btnOk.Visibility = System.Windows.Visibility.Visible;
             uc_ErrorControl.btnNo.Visibility = System.Windows.Visibility.Visible;
             uc_ErrorControl.Open(Application.Current.Resources["str_ConfirmNoteDel"].ToString());
+            uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnOkDelNote_Click);
+            uc_ErrorControl.btnNo.Click -= new RoutedEventHandler(btnNoDelNote_Click);
             uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnOkDelNote_Click);
             uc_ErrorControl.btnNo.Click += new RoutedEventHandler(btnNoDelNote_Click);
         }

@@ -80,7 +80,8 @@ namespace CookingCenter.RecipeDataMgmt
             }
             catch (Exception)
             {
-               
+                // A failed write is the caller's to report: nothing was saved.
+                throw;
             }
         }
 

@@ -1,7 +1,7 @@
 /*
- * Starts two processes one after the other: the vendor's shell with a minimize argument, and then
- * the speech wizard for US English user training. Neither process is awaited, so the wizard can
- * open before the shell has finished minimizing.
+ * Starts two processes one after the other: the vendor's shell with a minimize argument, if it is
+ * there, and then the speech wizard for US English user training. Neither process is awaited, so
+ * the wizard can open before the shell has finished minimizing.
  */
 using System;
 using System.Diagnostics;
@@ -23,7 +23,14 @@ namespace SpeechTraining
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.FileName = @"C:\Program Files (x86)\Hewlett-Packard\TouchSmart\SmartCenter 2.0\SmartCenter.exe";
                 process.StartInfo.Arguments = "minimize";
-                process.Start();
+                // Without the shell there is nothing to minimize, and the wizard still starts.
+                try
+                {
+                    process.Start();
+                }
+                catch (Exception)
+                {
+                }
 
                 Process process1 = new Process();
 
@@ -36,8 +43,8 @@ namespace SpeechTraining
             }
             catch (Exception)
             {
-                // Any exception, such as a missing executable, ends the method quietly, and if the
-                // first start throws, the wizard is never launched.
+                // Any exception in starting the wizard, such as a missing executable, ends the
+                // method quietly.
                 return;
             }
 

@@ -64,6 +64,10 @@ namespace CookingCenter
                 // same attributes again.
                 SetWindowAttributes();
             }
+            else
+            {
+                currect_user.Close();
+            }
 
             this.Loaded += new RoutedEventHandler(WindowMain_Loaded);
             this.Unloaded += new RoutedEventHandler(WindowMain_Unloaded);
@@ -86,6 +90,7 @@ namespace CookingCenter
         private void WindowMain_Unloaded(object sender, RoutedEventArgs e)
         {
             SmartCenterSupport.LayoutChanged -= SmartCenterSupport_LayoutChanged;
+            Microsoft.Win32.SystemEvents.PowerModeChanged -= new Microsoft.Win32.PowerModeChangedEventHandler(SystemEvents_PowerModeChanged);
             // Removing a new delegate instance still detaches the handler, because delegates with
             // the same target and method compare equal.
             this.Loaded -= new RoutedEventHandler(WindowMain_Loaded);//Garbage collect issue.

@@ -212,6 +212,7 @@ namespace CookingCenter.BluetoothControls
                             // connecting failed. Its OK button leads back to the welcome page
                             // through btnOk_Click.
                             uc_ErrorControl.Open(Application.Current.Resources["str_ConnFail"].ToString());
+                            uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnOk_Click);
                             uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnOk_Click);
 
                         }
@@ -265,6 +266,7 @@ namespace CookingCenter.BluetoothControls
 
 
                             uc_ErrorControl.Open(Application.Current.Resources["str_ConnFail"].ToString());
+                            uc_ErrorControl.btnOk.Click -= new RoutedEventHandler(btnOk_Click);
                             uc_ErrorControl.btnOk.Click += new RoutedEventHandler(btnOk_Click);
 
                         }
@@ -344,7 +346,10 @@ namespace CookingCenter.BluetoothControls
         {
             
             if (CancelSearchFlag == true)
+            {
+                Marshal.FreeHGlobal(name);
                 return;
+            }
 
             String DeviceName;
 

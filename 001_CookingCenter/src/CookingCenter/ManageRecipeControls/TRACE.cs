@@ -65,6 +65,8 @@ namespace CookingCenter.ManageRecipeControls
             {
                 if (_isListening)
                 {
+                    // Taken off first, so later Trace output doesn't open the file again.
+                    Trace.Listeners.Remove(_tr);
                     _tr.Close();
                     _isListening = false;
                 }

@@ -59,12 +59,23 @@ namespace CookingCenter.SpeechControls
             myProcess.StartInfo.UseShellExecute = false;
             myProcess.StartInfo.FileName = @"C:\Program Files (x86)\MellaDor\TouchSmart\RecipeBox\SpeechTraining.exe";
             // The static event is raised before the process starts, so subscribers act even if
-            // Start then throws.
+            // Start then fails. Without the training program in that folder nothing starts; the
+            // process object is released either way.
             if (OnUncheckSpeechDelegate != null)
             {
                 OnUncheckSpeechDelegate();
             }
-            myProcess.Start();
+            try
+            {
+                myProcess.Start();
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+            }
+            finally
+            {
+                myProcess.Dispose();
+            }
         }   
        
         private void btnCloseWelcomeScreen_Click(object sender, RoutedEventArgs e)

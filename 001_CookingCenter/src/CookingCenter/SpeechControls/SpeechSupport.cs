@@ -132,7 +132,8 @@ namespace CookingCenter.SpeechControls
                     GrammarBuilder grBuilder = new GrammarBuilder(new Choices(wordsList.ToArray()));
 
                     gr = new Grammar(grBuilder);
-                    if (gr.Loaded)
+                    // The grammars of an earlier list go first, so removed words stop being heard.
+                    if (SpeechEngine.Grammars.Count > 0)
                     {
                         SpeechEngine.UnloadAllGrammars();
                     }

@@ -52,7 +52,7 @@ namespace ixvevo.BRANEREX.UI.Controls
 
         public static readonly DependencyProperty OrientationProperty = DependencyProperty.Register("Orientation"
                                 , typeof(Orientation), typeof(DirectManipulationInfiniteStackPanel)
-                                , new FrameworkPropertyMetadata(Orientation.Vertical, FrameworkPropertyMetadataOptions.AffectsArrange));
+                                , new FrameworkPropertyMetadata(Orientation.Vertical, FrameworkPropertyMetadataOptions.AffectsMeasure | FrameworkPropertyMetadataOptions.AffectsArrange));
 
         public Orientation Orientation
         {
@@ -293,6 +293,14 @@ namespace ixvevo.BRANEREX.UI.Controls
                         TargetOffset = new Point(TargetOffset.X, LocationOffset.Y);
                     }
                 }
+
+                // With nothing to play out along the scroll axis, the rendering handler would
+                // never meet its own detach, so it is detached here.
+                if ((Orientation == Orientation.Horizontal ? TargetOffset.X : TargetOffset.Y) == 0)
+                {
+                    _handlerAssigned = false;
+                    CompositionTarget.Rendering -= CompositionTarget_RenderingHandler;
+                }
             }
         }
 
@@ -476,7 +484,8 @@ namespace ixvevo.BRANEREX.UI.Controls
         /// <summary>
         /// Counts forward steps around the ring from SelectedIndex to TrueIndex, wrapping from the
         /// last child to 0. The selected child gets 0 and the child just before it gets Count-1.
-        /// Both indices must be valid child indices for the loop to reach its target.
+        /// A selected index left past the last child, once children are removed, wraps to 0
+        /// first; TrueIndex must be a valid child index for the loop to reach it.
         /// </summary>
         private int ComputeVritualIndex(int TrueIndex)
         {
@@ -486,7 +495,7 @@ namespace ixvevo.BRANEREX.UI.Controls
             while (SelectedInd != TrueIndex)
             {
                 index++;
-                if (SelectedInd == InternalChildren.Count - 1)
+                if (SelectedInd >= InternalChildren.Count - 1)
                     SelectedInd = 0;
                 else
                     SelectedInd++;
@@ -506,7 +515,7 @@ namespace ixvevo.BRANEREX.UI.Controls
             while (SelectedInd != trueIndex)
             {
                 index++;
-                if (SelectedInd == InternalChildren.Count - 1)
+                if (SelectedInd >= InternalChildren.Count - 1)
                     SelectedInd = 0;
                 else
                     SelectedInd++;
@@ -516,6 +525,19 @@ namespace ixvevo.BRANEREX.UI.Controls
 
         private void ComputeSelectedIndex(double value)
         {
+            // A step longer than half a slot, from a fast flick or a far selection, is applied in
+            // half-slot pieces, so each slot it crosses moves the selection and none is dropped.
+            double slot = (Orientation == Orientation.Horizontal) ? _w : _h;
+            while (slot > 0 && Math.Abs(value) > slot * 0.5)
+            {
+                double piece = Math.Sign(value) * slot * 0.5;
+                if (Orientation == Orientation.Horizontal)
+                    ComputeSelectedIndexForHorizontalLayout(piece);
+                else
+                    ComputeSelectedIndexForVerticalLayout(piece);
+                value -= piece;
+            }
+
             switch (Orientation)
             {
                 case Orientation.Horizontal:

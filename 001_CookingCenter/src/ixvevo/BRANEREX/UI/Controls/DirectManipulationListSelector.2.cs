@@ -241,20 +241,20 @@ namespace ixvevo.BRANEREX.UI.Controls
 
             Dictionary<int, object> tempSet = new Dictionary<int,object>();
 
-            // The vertical branch takes Math.Abs of the remainder, so a negative key maps to a
-            // valid index; the horizontal branch applies the raw remainder.
+            // A delta of a whole list length or more gives negative keys; both branches wrap them
+            // round the ring, so with Count 5 the key -3 maps to item 2, as the key 2 does.
             if(Type == Orientation.Horizontal)
             {
                 for (int i = LowerBound; i < UpperBound; i++)
                 {
-                    tempSet.Add(i, Items[i % Items.Count]);
+                    tempSet.Add(i, Items[((i % Items.Count) + Items.Count) % Items.Count]);
                 }
             }
             else
             {
                 for (int i = LowerBound; i < UpperBound; i++)
                 {
-                    tempSet.Add(i, Items[Math.Abs(i % Items.Count)]);
+                    tempSet.Add(i, Items[((i % Items.Count) + Items.Count) % Items.Count]);
                 }
             }
 

@@ -199,9 +199,11 @@ namespace ixvevo.BRANEREX.UI.Controls
          }
 
          // Starts drag detection; movement is then sampled once per rendered frame until release.
+         // Taken off first, so a press whose release was never heard doesn't add a second one.
          _startPosition = Mouse.GetPosition(this);
          _moved = false;
 
+         CompositionTarget.Rendering -= CompositionTarget_RenderingHandler;
          CompositionTarget.Rendering += CompositionTarget_RenderingHandler;
       }
 
@@ -259,6 +261,14 @@ namespace ixvevo.BRANEREX.UI.Controls
       /// </summary>
       private void CompositionTarget_Rendering(object sender, EventArgs e)
       {
+         // A release outside the list never reaches it, so the handler takes itself off once the
+         // button is up.
+         if (Mouse.LeftButton == MouseButtonState.Released)
+         {
+            CompositionTarget.Rendering -= CompositionTarget_RenderingHandler;
+            return;
+         }
+
          Point currentPosition = Mouse.GetPosition(this);
          Vector moveVector = _startPosition - currentPosition;
 

@@ -87,7 +87,7 @@ namespace ixvevo.BRANEREX.UI.Controls
 
         /// <summary>
         /// The cross-axis size used for every child's arrange rectangle: the largest cross size
-        /// seen during measure, or the offered size when StretchContent applies.
+        /// seen during the latest measure, or the offered size when StretchContent applies.
         /// </summary>
         private double _dimensionExtent;
 
@@ -412,6 +412,7 @@ namespace ixvevo.BRANEREX.UI.Controls
                 _numKids = InternalChildren.Count;
             }
             _totalItemExtent = 0;
+            _dimensionExtent = 0;
 
             if (InternalChildren.Count == 0)
             {
@@ -569,14 +570,14 @@ namespace ixvevo.BRANEREX.UI.Controls
                                 // Only the stacking-axis coordinate is shifted by LocationOffset.
                                 // The cross coordinate stays at the cached 0.
                                 element.Arrange(new Rect(LocationOffset + Position.X, Position.Y,
-                                    element.DesiredSize.Width + element.Margin.Left + element.Margin.Right, _dimensionExtent));
+                                    element.DesiredSize.Width, _dimensionExtent));
                             }
                             break;
                         case Orientation.Vertical:
                             if ((Position.Y + element.DesiredSize.Height > 0) && (Position.Y < finalSize.Height))
                             {
                                 element.Arrange(new Rect(Position.X, LocationOffset + Position.Y, _dimensionExtent,
-                                    element.DesiredSize.Height + element.Margin.Top + element.Margin.Bottom));
+                                    element.DesiredSize.Height));
                             }
                             break;
                         default:
@@ -589,11 +590,11 @@ namespace ixvevo.BRANEREX.UI.Controls
                     {
                         case Orientation.Horizontal:
                             element.Arrange(new Rect(LocationOffset + Position.X, Position.Y,
-                                    element.DesiredSize.Width + element.Margin.Left + element.Margin.Right, _dimensionExtent));
+                                    element.DesiredSize.Width, _dimensionExtent));
                             break;
                         case Orientation.Vertical:
                             element.Arrange(new Rect(Position.X, LocationOffset + Position.Y, _dimensionExtent,
-                                element.DesiredSize.Height + element.Margin.Top + element.Margin.Bottom));
+                                element.DesiredSize.Height));
                             break;
                         default:
                             break;
@@ -692,14 +693,10 @@ namespace ixvevo.BRANEREX.UI.Controls
                 switch (Orientation)
                 {
                     case Orientation.Horizontal:
-                        total += ((FrameworkElement)InternalChildren[i]).DesiredSize.Width +
-                         ((FrameworkElement)InternalChildren[i]).Margin.Left +
-                        ((FrameworkElement)InternalChildren[i]).Margin.Right;
+                        total += ((FrameworkElement)InternalChildren[i]).DesiredSize.Width;
                         break;
                     case Orientation.Vertical:
-                        total += ((FrameworkElement)InternalChildren[i]).DesiredSize.Height +
-                         ((FrameworkElement)InternalChildren[i]).Margin.Top +
-                        ((FrameworkElement)InternalChildren[i]).Margin.Bottom;
+                        total += ((FrameworkElement)InternalChildren[i]).DesiredSize.Height;
                         break;
                     default:
                         break;
@@ -932,15 +929,19 @@ namespace ixvevo.BRANEREX.UI.Controls
             LocationOffset = 0;
         }
 
+        /// <summary>
+        /// Jumps to the floor, the parent's size minus the content's length, so the last item
+        /// ends at the trailing edge.
+        /// </summary>
         public void ScrollToBottom()
         {
             switch(Orientation)
             {
                 case Orientation.Horizontal:
-                    LocationOffset = _totalItemExtent - ((FrameworkElement)Parent).ActualWidth;
+                    LocationOffset = ((FrameworkElement)Parent).ActualWidth - _totalItemExtent;
                     break;
                 case Orientation.Vertical:
-                    LocationOffset = _totalItemExtent - ((FrameworkElement)Parent).ActualHeight;
+                    LocationOffset = ((FrameworkElement)Parent).ActualHeight - _totalItemExtent;
                     break;
                 default:
                     break;

@@ -575,7 +575,7 @@ namespace ixvevo.BRANEREX.UI.Controls
                     }
                     else
                     {
-                        ShowingListBegin = Math.Min(1, LocationOffset / (EdgeItemFadeNumber * _h));
+                        ShowingListBegin = Math.Min(1, Math.Abs(LocationOffset) / (EdgeItemFadeNumber * _h));
                     }
 
                     // End fraction: the distance above the lowest allowed offset, divided by
@@ -927,10 +927,10 @@ namespace ixvevo.BRANEREX.UI.Controls
             switch (Orientation)
             {
                 case Orientation.Horizontal:
-                    LocationOffset =(SelectedIndex)/_numColumns * child.ActualHeight + child.ActualHeight - Math.Abs(TargetOffset) - ((FrameworkElement)this.Parent).ActualWidth;
+                    LocationOffset =(SelectedIndex)/_numColumns * child.ActualHeight + child.ActualHeight - Math.Abs(TargetOffset) - ((FrameworkElement)this.Parent).ActualHeight;
                     break;
                 case Orientation.Vertical:
-                    LocationOffset = (SelectedIndex) / _numRows * child.ActualWidth + child.ActualWidth - Math.Abs(TargetOffset) - ((FrameworkElement)this.Parent).ActualHeight;
+                    LocationOffset = (SelectedIndex) / _numRows * child.ActualWidth + child.ActualWidth - Math.Abs(TargetOffset) - ((FrameworkElement)this.Parent).ActualWidth;
                     break;
             }
         }

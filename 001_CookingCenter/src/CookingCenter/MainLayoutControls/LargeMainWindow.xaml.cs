@@ -1948,10 +1948,16 @@ namespace CookingCenter.MainLayoutControls
                                     CustomizedListBoxItem listBoxItem = new CustomizedListBoxItem(false, false);
                                     listBoxItem.DataContext = node;
                                     listBoxItem.PreviewMouseUp += new MouseButtonEventHandler(RecipelistBoxItem_PreviewMouseUp);
-                                    // The mouse handler is removed when the row unloads.
+                                    // The mouse handler is removed when the row unloads and
+                                    // attached again, once, when it comes back.
                                     listBoxItem.Unloaded += (s, re) =>
                                     {
                                         listBoxItem.PreviewMouseUp -= new MouseButtonEventHandler(RecipelistBoxItem_PreviewMouseUp);
+                                    };
+                                    listBoxItem.Loaded += (s, re) =>
+                                    {
+                                        listBoxItem.PreviewMouseUp -= new MouseButtonEventHandler(RecipelistBoxItem_PreviewMouseUp);
+                                        listBoxItem.PreviewMouseUp += new MouseButtonEventHandler(RecipelistBoxItem_PreviewMouseUp);
                                     };
                                     RecipeListData.Add(listBoxItem);
 
@@ -1976,6 +1982,11 @@ namespace CookingCenter.MainLayoutControls
                                             listBoxItem.Unloaded += (s, re) =>
                                             {
                                                 btn.Click -= new RoutedEventHandler(btnDeleteRecp_click);
+                                            };
+                                            listBoxItem.Loaded += (s, re) =>
+                                            {
+                                                btn.Click -= new RoutedEventHandler(btnDeleteRecp_click);
+                                                btn.Click += new RoutedEventHandler(btnDeleteRecp_click);
                                             };
                                         }
                                     }

@@ -22,12 +22,6 @@ namespace CookingCenter.BluetoothControls
     public class BluetoothSupport : IBluetoothSupport
     {
         /// <summary>
-        /// Set by ConnectBluetoothHeadset and PairBluetoothHeadset; each worker reads the name (and
-        /// pin) it was started with, so a later call can't change or clear an earlier worker's.
-        /// </summary>
-        private string szHeadsetName = null;
-        private string szPinCode = null;
-        /// <summary>
         /// Each of these worker fields is replaced by a new worker on every call, so it refers only
         /// to the most recent operation of its kind.
         /// </summary>
@@ -106,7 +100,6 @@ namespace CookingCenter.BluetoothControls
         //  Bluetooth PAIRING AND CONNECTING SECTION
         public bool ConnectBluetoothHeadset(string HeadsetName)
         {
-            szHeadsetName = HeadsetName;
             ConnectHDWorker = new BackgroundWorker();
             ConnectHDWorker.WorkerSupportsCancellation = true;
             ConnectHDWorker.DoWork += new DoWorkEventHandler(ConnectHDWorker_DoWork);
@@ -117,6 +110,8 @@ namespace CookingCenter.BluetoothControls
 
         private unsafe void ConnectHDWorker_DoWork(object sender, DoWorkEventArgs e)
         {
+            // Each worker reads the name (and pin) it was started with, so a later call can't
+            // change an earlier worker's.
             string szHeadsetName = (string)e.Argument;
             try
             {
@@ -149,8 +144,6 @@ namespace CookingCenter.BluetoothControls
 
         public bool PairBluetoothHeadset(string HeadsetName, string Pin)
         {
-            szHeadsetName = HeadsetName;
-            szPinCode = Pin;
             PairHDWorker = new BackgroundWorker();
             PairHDWorker.WorkerSupportsCancellation = true;
             PairHDWorker.DoWork += new DoWorkEventHandler(PairHDWorker_DoWork);

@@ -61,11 +61,6 @@ namespace CookingCenter.MainLayoutControls
         /// </summary>
         public static string SelCategory = string.Empty;
         /// <summary>
-        /// Category of the latest recipe list load, which worker_DoWork is handed. It is set just
-        /// before that worker starts and emptied in its completion handler.
-        /// </summary>
-        private string CategoryName = string.Empty;
-        /// <summary>
         /// Title of the latest recipe content load, which worker_RcpContentDoWork is handed. It is
         /// set by PopulateRecipeContent and emptied when that worker completes.
         /// </summary>
@@ -285,10 +280,9 @@ namespace CookingCenter.MainLayoutControls
         /// </summary>
         private void PopulateRecipes(string category)
         {
-            // Stores the category for worker_DoWork. It then clears the recipe name and the
+            // The category is handed to worker_DoWork. This clears the recipe name and the
             // ingredient list and deselects the middle list, so no stale content shows while the
             // worker runs.
-            CategoryName = category;
             tblRecipeName.Text = string.Empty;
             lbxFoodVarities.SelectedIndex = -1;
             lbxFoodVarities.ScrollToTop();
@@ -320,8 +314,6 @@ namespace CookingCenter.MainLayoutControls
             }
             try
             {
-                // Clearing CategoryName only here keeps it set for the whole DoWork run.
-                CategoryName = string.Empty;
                 SelTitle = string.Empty;
 
                 // Binding RcpTitle shows the items the worker added. Later Clear and Add calls on

@@ -71,9 +71,6 @@ namespace CookingCenter.ManageRecipeControls
 
         // Private String Variables
         #region Private String Variables
-        private string szRcpNewCatName = string.Empty;
-        private string szRcpOldCatName = string.Empty;
-        private string szRcpNewImgName = string.Empty;
         private string szRcpOldImgName = string.Empty;
         #endregion
 
@@ -635,11 +632,7 @@ namespace CookingCenter.ManageRecipeControls
         private void UpdateRecipeCategory(string szOldCategoryName, string szNewCategoryName, string UpdateCatPic)
         {
             // The worker is handed its own copy of the names, so a second rename saved before it
-            // finishes can't change them; its completion handler clears these fields.
-            szRcpNewCatName = szNewCategoryName;
-            szRcpOldCatName = szOldCategoryName;
-            szRcpNewImgName = UpdateCatPic;
-
+            // finishes can't change them.
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(worker_UpdateRcpCategoryDoWork);
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_UpdateRcpCategoryRunWorkerCompleted);
@@ -652,10 +645,6 @@ namespace CookingCenter.ManageRecipeControls
         // ------------------------------------------------------------------------ 
         private void worker_UpdateRcpCategoryRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // reset the old Category name and Image Name string for later use.
-            szRcpNewCatName = string.Empty;
-            szRcpOldCatName = string.Empty;
-            szRcpNewImgName = string.Empty;
         }
         // ------------------------------------------------------------------------
         // Method : worker_UpdateRcpCategoryDoWork

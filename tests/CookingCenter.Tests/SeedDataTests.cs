@@ -11,7 +11,7 @@ namespace CookingCenter.Tests
         public void ShippedSeedReadsAsACategoryWithItsRecipe()
         {
             string seed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..",
-                "001_CookingCenter", "seed", "TouchSmartData", "Recipes");
+                "CookingCenter", "seed", "TouchSmartData", "Recipes");
             string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "TouchSmartData", "Recipes");
             string category = Path.Combine(data, "Categories", "Soups.xml");
             string recipe = Path.Combine(data, "Recipes", "Tomato Soup.rcp");

@@ -22,7 +22,7 @@ namespace CookingCenter
     /// </summary>
     public partial class WindowMain : InfoviewWindow
     {
-        private class AWINDOWPOS
+        private class NativeMethods
         {
             private const string User32 = "user32.dll";
             /// <summary>
@@ -54,10 +54,10 @@ namespace CookingCenter
 
             // The key is opened read-only under LocalMachine. Its presence alone marks the shell
             // as installed; none of its values are read.
-            Microsoft.Win32.RegistryKey currect_user = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths\\SmartCenter.exe", false);
+            Microsoft.Win32.RegistryKey smartCenterKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths\\SmartCenter.exe", false);
             ProbePlatform.IsSCExists = true;
 
-            if (currect_user == null)
+            if (smartCenterKey == null)
             {
                 ProbePlatform.IsSCExists = false;
                 // The window is sized here before it is shown, and WindowMain_Loaded applies the
@@ -66,7 +66,7 @@ namespace CookingCenter
             }
             else
             {
-                currect_user.Close();
+                smartCenterKey.Close();
             }
 
             this.Loaded += new RoutedEventHandler(WindowMain_Loaded);
@@ -108,8 +108,8 @@ namespace CookingCenter
             // Done in Loaded because the window handle exists only after the window has been
             // created. The existing extended style is OR-ed so that its other bits are kept.
             System.Windows.Interop.WindowInteropHelper helper = new System.Windows.Interop.WindowInteropHelper(this);
-            int exStyle = AWINDOWPOS.GetWindowLong(helper.Handle, AWINDOWPOS.GWL_EXSTYLE);
-            AWINDOWPOS.SetWindowLong(helper.Handle, AWINDOWPOS.GWL_EXSTYLE, exStyle | AWINDOWPOS.WS_EX_TOOLWINDOW);
+            int exStyle = NativeMethods.GetWindowLong(helper.Handle, NativeMethods.GWL_EXSTYLE);
+            NativeMethods.SetWindowLong(helper.Handle, NativeMethods.GWL_EXSTYLE, exStyle | NativeMethods.WS_EX_TOOLWINDOW);
 
             // The interactive view is the starting view when there is no shell.
             if (!ProbePlatform.IsSCExists)

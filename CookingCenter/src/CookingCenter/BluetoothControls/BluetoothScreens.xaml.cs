@@ -101,15 +101,15 @@ namespace CookingCenter.BluetoothControls
         /// </summary>
         void brdGetHelp_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            Storyboard Fadeout = this.FindResource("FadeIn") as Storyboard;
-            if (Fadeout != null) Fadeout.Begin(this.grdFailureToFind, true);
+            Storyboard Fadein = this.FindResource("FadeIn") as Storyboard;
+            if (Fadein != null) Fadein.Begin(this.grdFailureToFind, true);
 
-            Storyboard Fadein = this.FindResource("FadeOut") as Storyboard;
+            Storyboard Fadeout = this.FindResource("FadeOut") as Storyboard;
 
-            if (Fadein != null)
+            if (Fadeout != null)
             {
-                Fadein.Begin(this.grdDevicesFound, true);
-                Fadein.Begin(this.grdDevicesNotFound, true);
+                Fadeout.Begin(this.grdDevicesFound, true);
+                Fadeout.Begin(this.grdDevicesNotFound, true);
             }
         }
 
@@ -188,11 +188,11 @@ namespace CookingCenter.BluetoothControls
                                 // newest connection is always last.
                                 settings.DeleteFile(true);
                                 settings.Serialize(newPairedDevices, true);
-                                List<String> temp = settings.Deserialize(false);
-                                temp.Remove(lbxDevices.SelectedItem.ToString());
-                                temp.Add(lbxDevices.SelectedItem.ToString());
+                                List<String> pairedDevices = settings.Deserialize(false);
+                                pairedDevices.Remove(lbxDevices.SelectedItem.ToString());
+                                pairedDevices.Add(lbxDevices.SelectedItem.ToString());
                                 settings.DeleteFile(false);
-                                settings.Serialize(temp, false);
+                                settings.Serialize(pairedDevices, false);
                             }
                         }
                         ));
@@ -594,20 +594,18 @@ namespace CookingCenter.BluetoothControls
 
             btnPairDevices.IsEnabled = false;
 
-            // Here the FadeOut storyboard runs on the welcome page and FadeIn runs on the
-            // searching page, whatever the local variable names suggest.
-            Storyboard Fadein = this.FindResource("FadeOut") as Storyboard;
-
-            if (Fadein != null)
-            {
-                Fadein.Begin(this.grdWelcomeScreen, true);
-            }
-
-            Storyboard Fadeout = this.FindResource("FadeIn") as Storyboard;
+            Storyboard Fadeout = this.FindResource("FadeOut") as Storyboard;
 
             if (Fadeout != null)
             {
-                Fadeout.Begin(this.grdSearchingDevices, true);
+                Fadeout.Begin(this.grdWelcomeScreen, true);
+            }
+
+            Storyboard Fadein = this.FindResource("FadeIn") as Storyboard;
+
+            if (Fadein != null)
+            {
+                Fadein.Begin(this.grdSearchingDevices, true);
             }
         }
 

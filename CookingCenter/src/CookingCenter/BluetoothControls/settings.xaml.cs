@@ -160,8 +160,8 @@ namespace CookingCenter.BluetoothControls
             // The connected file's first element is the default headset. If it equals the deleted
             // name, that file is removed, and the hide event is raised before the disconnect
             // event.
-            listOfPairedHeadsets = Deserialize(true);
-            if (listOfPairedHeadsets.Count > 0 && listOfPairedHeadsets.ElementAt(0).Equals(DelHeadset)) // Del headset is connected one
+            List<String> connectedHeadsets = Deserialize(true);
+            if (connectedHeadsets.Count > 0 && connectedHeadsets.ElementAt(0).Equals(DelHeadset)) // Del headset is connected one
             {
                 DeleteFile(true);
                 if (OnHideLL_BTGridDelegate != null)
@@ -332,18 +332,18 @@ namespace CookingCenter.BluetoothControls
             // Each name adds one item per column. The default column gets a blank item on
             // unmatched rows to keep the rows aligned; for example, paired ["A","B"] with
             // connected "B" gives a blank item, then "Default".
-            foreach (String temp in listOfPairedHeadsets)
+            foreach (String headset in listOfPairedHeadsets)
             {
                 CustomizedListBoxItem item = new CustomizedListBoxItem();
-                item.Content = temp;
+                item.Content = headset;
                 lbxPairedHeadsets.Items.Add(item);
 
                 CustomizedListBoxItem titem = new CustomizedListBoxItem();
-                titem.Content = temp;
+                titem.Content = headset;
                 lbxHdstTrash.Items.Add(titem);
 
                 CustomizedListBoxItem ditem = new CustomizedListBoxItem();
-                if (connectedDevice.Equals(temp))
+                if (connectedDevice.Equals(headset))
                 {
                     ditem.Content = "Default";
                 }
@@ -370,22 +370,22 @@ namespace CookingCenter.BluetoothControls
             try
             {
                 string ApplicationDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-                string strAppDataPath, strRecipesFilePath;
+                string strHeadsetsPath, strHeadsetsFilePath;
                 if (!IsConnectedHeadset)
                 {
-                    strAppDataPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
-                    strRecipesFilePath = Path.Combine(strAppDataPath, "PairedHeadsets.xml");
+                    strHeadsetsPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
+                    strHeadsetsFilePath = Path.Combine(strHeadsetsPath, "PairedHeadsets.xml");
                 }
                 else
                 {
-                    strAppDataPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
-                    strRecipesFilePath = Path.Combine(strAppDataPath, "ConnectedHeadset.xml");
+                    strHeadsetsPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
+                    strHeadsetsFilePath = Path.Combine(strHeadsetsPath, "ConnectedHeadset.xml");
                 }
-                if (!Directory.Exists(strAppDataPath))
+                if (!Directory.Exists(strHeadsetsPath))
                 {
-                    Directory.CreateDirectory(strAppDataPath);
+                    Directory.CreateDirectory(strHeadsetsPath);
                 }
-                SeralizeUtility.SerializeObjectToXmlFile<List<string>>(strRecipesFilePath, headset);
+                SeralizeUtility.SerializeObjectToXmlFile<List<string>>(strHeadsetsFilePath, headset);
             }
             catch { }
         }
@@ -397,21 +397,21 @@ namespace CookingCenter.BluetoothControls
         public static List<String> Deserialize(bool IsConnectedHeadset)
         {
             string ApplicationDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            string strAppDataPath, strRecipesFilePath;
+            string strHeadsetsPath, strHeadsetsFilePath;
             if (!IsConnectedHeadset)
             {
-                strAppDataPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
-                strRecipesFilePath = Path.Combine(strAppDataPath, "PairedHeadsets.xml");
+                strHeadsetsPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
+                strHeadsetsFilePath = Path.Combine(strHeadsetsPath, "PairedHeadsets.xml");
             }
             else
             {
-                strAppDataPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
-                strRecipesFilePath = Path.Combine(strAppDataPath, "ConnectedHeadset.xml");
+                strHeadsetsPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
+                strHeadsetsFilePath = Path.Combine(strHeadsetsPath, "ConnectedHeadset.xml");
             }
             List<string> lstHeadset = new List<string>();
             try
             {
-                List<String> tempHeadset = SeralizeUtility.CreateObjectFromXmlFile<List<string>>(strRecipesFilePath);
+                List<String> tempHeadset = SeralizeUtility.CreateObjectFromXmlFile<List<string>>(strHeadsetsFilePath);
                 if (tempHeadset != null)
                 {
                     lstHeadset = tempHeadset;
@@ -426,26 +426,26 @@ namespace CookingCenter.BluetoothControls
 
         /// <summary>
         /// Path.Combine returns its second argument when that argument is already a full path, so
-        /// filePath equals strRecipesFilePath. A missing file is skipped, and delete errors are
+        /// filePath equals strHeadsetsFilePath. A missing file is skipped, and delete errors are
         /// swallowed.
         /// </summary>
         public static void DeleteFile(bool IsConnectedHeadset)
         {
             string ApplicationDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            string strAppDataPath, strRecipesFilePath;
+            string strHeadsetsPath, strHeadsetsFilePath;
             if (!IsConnectedHeadset)
             {
-                strAppDataPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
-                strRecipesFilePath = Path.Combine(strAppDataPath, "PairedHeadsets.xml");
+                strHeadsetsPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
+                strHeadsetsFilePath = Path.Combine(strHeadsetsPath, "PairedHeadsets.xml");
             }
             else
             {
-                strAppDataPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
-                strRecipesFilePath = Path.Combine(strAppDataPath, "ConnectedHeadset.xml");
+                strHeadsetsPath = Path.Combine(ApplicationDataPath, @"TouchSmartData\Recipes\Headsets");
+                strHeadsetsFilePath = Path.Combine(strHeadsetsPath, "ConnectedHeadset.xml");
             }
             try
             {
-                String filePath = Path.Combine(strAppDataPath, strRecipesFilePath);
+                String filePath = Path.Combine(strHeadsetsPath, strHeadsetsFilePath);
                 if (File.Exists(filePath))
                 {
                     File.Delete(filePath);

@@ -220,14 +220,12 @@ namespace CookingCenter.MainLayoutControls
         {
             try
             {
-                // The item's content is a recipe title, even though the local below is named
-                // Category.
                 CustomizedListBoxItem listboxItem = (CustomizedListBoxItem)sender;
-                string Category = listboxItem.Content.ToString();
+                string tappedTitle = listboxItem.Content.ToString();
 
-                if (!string.IsNullOrEmpty(Category))
+                if (!string.IsNullOrEmpty(tappedTitle))
                 {
-                    PopulateRecipeContent(Category);
+                    PopulateRecipeContent(tappedTitle);
                 }
 
                 // Finds the tapped title in RcpTitle and selects that index. If titles repeat, the
@@ -452,11 +450,11 @@ namespace CookingCenter.MainLayoutControls
             }
         }
 
-        private void PopulateRecipeContent(string RcpTitle)
+        private void PopulateRecipeContent(string title)
         {
-            // The parameter hides the RcpTitle property, so here RcpTitle is the title string. It
-            // is stored for worker_RcpContentDoWork and shown at once while the content loads.
-            RecipeTitle = RcpTitle;
+            // The title is stored for worker_RcpContentDoWork and shown at once while the content
+            // loads.
+            RecipeTitle = title;
             tblRecipeName.Text = RecipeTitle;
 
             if (lbxIngradients != null)
@@ -472,7 +470,7 @@ namespace CookingCenter.MainLayoutControls
             recipeContentWorker = worker;
             worker.DoWork += new DoWorkEventHandler(worker_RcpContentDoWork);
             worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RcpContentRunWorkerCompleted);
-            worker.RunWorkerAsync(RcpTitle);
+            worker.RunWorkerAsync(title);
         }
 
         private void worker_RcpContentDoWork(object sender, DoWorkEventArgs e)

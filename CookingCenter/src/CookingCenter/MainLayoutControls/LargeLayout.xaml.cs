@@ -218,7 +218,7 @@ namespace CookingCenter.MainLayoutControls
             // These static events keep a reference to this instance until Unloaded removes them;
             // removing with a new delegate works because delegates to the same method on the same
             // target compare equal.
-            ManageCategories.OnUpdateCategoryDelegate += new ManageCategories.UpdateCategoryDelegate(AddNewReciepe_OnUpdateCategoryDelegate);
+            ManageCategories.OnUpdateCategoryDelegate += new ManageCategories.UpdateCategoryDelegate(ManageCategories_OnUpdateCategoryDelegate);
             uc_ReceipeBrowser.OnExtractReceipeData += new ReceipeBrowser.ExtractReceipeData(RecipeBrowser_OnExtractReceipeData);
             AddNewReciepe.OnBrowseToShowRcpDelegate += new AddNewReciepe.BrowseToShowRcpDelegate(AddNewReciepe_OnBrowseToShowRcpDelegate);
             Recipe.OnUpdateRcpListDelegate += new Recipe.UpdateRcpListDelegate(Recipe_OnUpdateRcpListDelegate);
@@ -298,7 +298,7 @@ namespace CookingCenter.MainLayoutControls
             btnEditRecipe.Click -= new RoutedEventHandler(btnEditRecipe_Click);
             btnBrowse.Click -= new RoutedEventHandler(btnBrowse_Click);
             btnManageCategories.Click -= new RoutedEventHandler(btnManageCategories_Click);
-            ManageCategories.OnUpdateCategoryDelegate -= new ManageCategories.UpdateCategoryDelegate(AddNewReciepe_OnUpdateCategoryDelegate);
+            ManageCategories.OnUpdateCategoryDelegate -= new ManageCategories.UpdateCategoryDelegate(ManageCategories_OnUpdateCategoryDelegate);
             uc_ReceipeBrowser.OnExtractReceipeData -= new ReceipeBrowser.ExtractReceipeData(RecipeBrowser_OnExtractReceipeData);
             AddNewReciepe.OnBrowseToShowRcpDelegate -= new AddNewReciepe.BrowseToShowRcpDelegate(AddNewReciepe_OnBrowseToShowRcpDelegate);
             Recipe.OnUpdateRcpListDelegate -= new Recipe.UpdateRcpListDelegate(Recipe_OnUpdateRcpListDelegate);
@@ -383,7 +383,7 @@ namespace CookingCenter.MainLayoutControls
 
         /// <summary>
         /// Appends one selectable item per stored category without clearing the list first, so the
-        /// edit path in AddNewReciepe_OnUpdateCategoryDelegate empties it before calling.
+        /// edit path in ManageCategories_OnUpdateCategoryDelegate empties it before calling.
         /// UpdateSerializer runs before Deserialize on every call.
         /// </summary>
         private void PopulateCategoriesOnNavBar()
@@ -935,45 +935,45 @@ namespace CookingCenter.MainLayoutControls
                 if (TimeSizeCtrl.Visibility == Visibility.Visible)
                 {
                     TimeSizeCtrl.ApplyTemplate();
-                    TextBlock tbx1 = TimeSizeCtrl.Template.FindName("ServesTxt", TimeSizeCtrl) as TextBlock;
-                    if (tbx1 != null)
+                    TextBlock tblServes = TimeSizeCtrl.Template.FindName("ServesTxt", TimeSizeCtrl) as TextBlock;
+                    if (tblServes != null)
                     {
-                        tbx1.Text = Rcp.Serves;
+                        tblServes.Text = Rcp.Serves;
                     }
 
-                    TextBlock tbx2 = TimeSizeCtrl.Template.FindName("PrepTimeTxt", TimeSizeCtrl) as TextBlock;
-                    if (tbx2 != null)
+                    TextBlock tblPrepTime = TimeSizeCtrl.Template.FindName("PrepTimeTxt", TimeSizeCtrl) as TextBlock;
+                    if (tblPrepTime != null)
                     {
                         // Value and unit joined by a space, e.g. PrepTime "20" with unit "min"
                         // gives "20 min".
-                        tbx2.Text = (Rcp.PrepTime + " " + Rcp.PrepTimeUnit);
+                        tblPrepTime.Text = (Rcp.PrepTime + " " + Rcp.PrepTimeUnit);
                     }
 
-                    TextBlock tbx3 = TimeSizeCtrl.Template.FindName("CookTimeTxt", TimeSizeCtrl) as TextBlock;
-                    if (tbx3 != null)
+                    TextBlock tblCookTime = TimeSizeCtrl.Template.FindName("CookTimeTxt", TimeSizeCtrl) as TextBlock;
+                    if (tblCookTime != null)
                     {
-                        tbx3.Text = (Rcp.CookTime + " " + Rcp.CookTimeUnit);
+                        tblCookTime.Text = (Rcp.CookTime + " " + Rcp.CookTimeUnit);
                     }
                 }
                 else
                 {
                     IntlTimeSizeCtrl.ApplyTemplate();
-                    TextBlock tbx1 = IntlTimeSizeCtrl.Template.FindName("ServesTxt", IntlTimeSizeCtrl) as TextBlock;
-                    if (tbx1 != null)
+                    TextBlock tblServes = IntlTimeSizeCtrl.Template.FindName("ServesTxt", IntlTimeSizeCtrl) as TextBlock;
+                    if (tblServes != null)
                     {
-                        tbx1.Text = Rcp.Serves;
+                        tblServes.Text = Rcp.Serves;
                     }
 
-                    TextBlock tbx2 = IntlTimeSizeCtrl.Template.FindName("PrepTimeTxt", IntlTimeSizeCtrl) as TextBlock;
-                    if (tbx2 != null)
+                    TextBlock tblPrepTime = IntlTimeSizeCtrl.Template.FindName("PrepTimeTxt", IntlTimeSizeCtrl) as TextBlock;
+                    if (tblPrepTime != null)
                     {
-                        tbx2.Text = (Rcp.PrepTime + " " + Rcp.PrepTimeUnit);
+                        tblPrepTime.Text = (Rcp.PrepTime + " " + Rcp.PrepTimeUnit);
                     }
 
-                    TextBlock tbx3 = IntlTimeSizeCtrl.Template.FindName("CookTimeTxt", IntlTimeSizeCtrl) as TextBlock;
-                    if (tbx3 != null)
+                    TextBlock tblCookTime = IntlTimeSizeCtrl.Template.FindName("CookTimeTxt", IntlTimeSizeCtrl) as TextBlock;
+                    if (tblCookTime != null)
                     {
-                        tbx3.Text = (Rcp.CookTime + " " + Rcp.CookTimeUnit);
+                        tblCookTime.Text = (Rcp.CookTime + " " + Rcp.CookTimeUnit);
                     }
                 }
 
@@ -1075,7 +1075,7 @@ namespace CookingCenter.MainLayoutControls
         /// triggers a full rebuild. The rebuild restores the selection by position, then refreshes
         /// both images if the item at that position now carries the edited name.
         /// </summary>
-        private void AddNewReciepe_OnUpdateCategoryDelegate(string CategoryName, bool IsEdit)
+        private void ManageCategories_OnUpdateCategoryDelegate(string CategoryName, bool IsEdit)
         {
             if (!IsEdit)
             {
@@ -2109,10 +2109,9 @@ namespace CookingCenter.MainLayoutControls
         private static string GetRecipeTitleFromXMLNode(Object sender)
         {
             string RecipeTitle = string.Empty;
-            var cb = (CustomizedListBoxItem)sender;
-            var node = (XmlNode)(cb.DataContext);
-            XmlAttributeCollection attriColl1 = node.Attributes;
-            foreach (XmlAttribute attr in attriColl1)
+            var item = (CustomizedListBoxItem)sender;
+            var node = (XmlNode)(item.DataContext);
+            foreach (XmlAttribute attr in node.Attributes)
             {
                 if (attr.Name.Equals("RecipeTitle"))
                 {

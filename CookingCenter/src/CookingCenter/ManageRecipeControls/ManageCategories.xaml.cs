@@ -170,24 +170,24 @@ namespace CookingCenter.ManageRecipeControls
             // first, with an empty list when nothing is stored.
             List<string> list = new List<string>();
             RecipeUpdateList.UpdateSerializer();
-            List<RecipeSettings> listofUpdatedRecCount = RecipeUpdateList.Deserialize();
-            if (listofUpdatedRecCount.Count > 0)
+            List<RecipeSettings> storedCategories = RecipeUpdateList.Deserialize();
+            if (storedCategories.Count > 0)
             {
-                foreach (RecipeSettings updatedRecipePage in listofUpdatedRecCount)
+                foreach (RecipeSettings setting in storedCategories)
                 {
                     // While a rename is pending, the category being edited is skipped; for
                     // example, with "Soups" held, entries for "Soups" are left out and all others
                     // are kept.
                     if (szOldCategoryName != string.Empty)
                     {
-                        if (!szOldCategoryName.Equals(updatedRecipePage.Category.ToString()))
+                        if (!szOldCategoryName.Equals(setting.Category.ToString()))
                         {
-                            list.Add(updatedRecipePage.Category);
+                            list.Add(setting.Category);
                         }
                     }
                     else
                     {
-                        list.Add(updatedRecipePage.Category);
+                        list.Add(setting.Category);
                     }
                 }
             }
@@ -257,13 +257,13 @@ namespace CookingCenter.ManageRecipeControls
         {
             // The text is cleaned before it is checked, so a name such as "Soup/Stew" is checked
             // and stored as "Soup Stew".
-            if (!string.IsNullOrEmpty(txtNewCategory.Text.ToString()))
+            if (!string.IsNullOrEmpty(txtNewCategory.Text))
             {
-                txtNewCategory.Text = ReplaceIllegalChars(txtNewCategory.Text.ToString());
+                txtNewCategory.Text = ReplaceIllegalChars(txtNewCategory.Text);
             }
             // The validator has already shown the message when it returns true, so this method
             // only has to stop.
-            if (Check_NullOrDuplicateCategory(txtNewCategory.Text.Trim().ToString()))
+            if (Check_NullOrDuplicateCategory(txtNewCategory.Text.Trim()))
             {
                 return;
             }
@@ -558,14 +558,14 @@ namespace CookingCenter.ManageRecipeControls
         private void SaveEditCategory_Click(object sender, RoutedEventArgs e)
         {
             // The rename is cleaned in the same way as a new name before it is checked.
-            if (!string.IsNullOrEmpty(txtCategoryName.Text.ToString()))
+            if (!string.IsNullOrEmpty(txtCategoryName.Text))
             {
-                txtCategoryName.Text = ReplaceIllegalChars(txtCategoryName.Text.ToString());
+                txtCategoryName.Text = ReplaceIllegalChars(txtCategoryName.Text);
             }
             // Validation is skipped when the new name matches the old one apart from case, so the
             // category is not reported as a duplicate of itself; for example, "Soups" to "soups"
             // is accepted. An empty name still differs from the old one and is refused.
-            if (!szOldCategoryName.ToLower().Equals(txtCategoryName.Text.Trim().ToString().ToLower()) && Check_NullOrDuplicateCategory(txtCategoryName.Text.Trim().ToString()))
+            if (!szOldCategoryName.ToLower().Equals(txtCategoryName.Text.Trim().ToLower()) && Check_NullOrDuplicateCategory(txtCategoryName.Text.Trim()))
             {
                 return;
             }

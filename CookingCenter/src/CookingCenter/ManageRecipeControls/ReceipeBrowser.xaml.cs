@@ -9,7 +9,6 @@
  * OnExtractReceipeData subscribers. Most handlers are attached in Loaded and detached in Unloaded.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -242,7 +241,7 @@ namespace CookingCenter.ManageRecipeControls
         }
         PopulateFavorites();
 
-        bool btrue = false;
+        bool bFound = false;
         // get the default site selection
         for (int i = 0; i < lbxRcpSites.Items.Count; i++)
         {
@@ -253,7 +252,7 @@ namespace CookingCenter.ManageRecipeControls
           // selected.
           if ((lbxRcpSites.Items.GetItemAt(i)).ToString().Equals(strFav))
           {
-            btrue = true;
+            bFound = true;
             lbxRcpSites.SelectedIndex = i;
             // On speech platforms the matching entry navigates at once. Otherwise the browser is
             // hidden and the clipboard info grid is shown in its place.
@@ -281,7 +280,7 @@ namespace CookingCenter.ManageRecipeControls
         }
         // Fallback when no ShowMeHow entry exists: the first favourite is selected and opened.
         // With an empty list nothing is selected and no navigation happens.
-        if (!btrue)
+        if (!bFound)
         {
           if (lbxRcpSites != null && lbxRcpSites.Items.Count > 0)
           {
@@ -820,7 +819,7 @@ namespace CookingCenter.ManageRecipeControls
         {
           FavoriteSites.Clear();
         }
-        lbxRcpSites.ItemsSource = (IEnumerable)FavoriteSites;
+        lbxRcpSites.ItemsSource = FavoriteSites;
         // Every read or write of favourites in this control calls UpdateSerializer first.
         FavoriteUpdateList.UpdateSerializer();
         List<FavoritesSettings> myFavorites = FavoriteUpdateList.Deserialize();
@@ -1004,7 +1003,7 @@ namespace CookingCenter.ManageRecipeControls
     {
       // With a blank name or url both fields are cleared and nothing is saved, without a message.
       FavErrTxt.Visibility = Visibility.Hidden;
-      if (string.IsNullOrEmpty((FavUrlTxt.Text).ToString()) || string.IsNullOrEmpty((FavNameTxt.Text).ToString()))
+      if (string.IsNullOrEmpty(FavUrlTxt.Text) || string.IsNullOrEmpty(FavNameTxt.Text))
       {
         FavNameTxt.Text = string.Empty;
         FavUrlTxt.Text = string.Empty;
@@ -1203,7 +1202,7 @@ namespace CookingCenter.ManageRecipeControls
           return;
         }
         // check for the empty address
-        if (string.IsNullOrEmpty(addressTextBox.Text.ToString()) || addressTextBox.Text.Contains(Application.Current.Resources["str_EasySteps"].ToString()))
+        if (string.IsNullOrEmpty(addressTextBox.Text) || addressTextBox.Text.Contains(Application.Current.Resources["str_EasySteps"].ToString()))
         {
           return;
         }
@@ -1260,7 +1259,7 @@ namespace CookingCenter.ManageRecipeControls
       try
       {
         // check for the empty address
-        if (string.IsNullOrEmpty(addressTextBox.Text.ToString()) && !lbxRcpSites.Items[lbxRcpSites.SelectedIndex].ToString().Equals("CookingCenter.SharedControls.CustomizedListBoxItem: " + Application.Current.Resources["ShowMeHow"].ToString()))
+        if (string.IsNullOrEmpty(addressTextBox.Text) && !lbxRcpSites.Items[lbxRcpSites.SelectedIndex].ToString().Equals("CookingCenter.SharedControls.CustomizedListBoxItem: " + Application.Current.Resources["ShowMeHow"].ToString()))
         {
           return;
         }
@@ -1270,7 +1269,7 @@ namespace CookingCenter.ManageRecipeControls
         {
           // The partner query URL in the address box is ignored, so pressing go on search results
           // does not load them in the hosted browser.
-          if (addressTextBox.Text.ToString().Contains("http://search.myrecipes.com/serveHp.html?tId=serveHp&Nf=p_total_time|BTWN"))
+          if (addressTextBox.Text.Contains("http://search.myrecipes.com/serveHp.html?tId=serveHp&Nf=p_total_time|BTWN"))
           {
             return;
           }
@@ -1282,7 +1281,7 @@ namespace CookingCenter.ManageRecipeControls
           rdbRecipeSite_Click(null, null);
         }
         //  if ShowMeHow is selected and it is invisible
-        if (object.Equals(lbxRcpSites.SelectedItem, Application.Current.Resources["ShowMeHow"].ToString()) && string.IsNullOrEmpty(addressTextBox.Text.ToString()))
+        if (object.Equals(lbxRcpSites.SelectedItem, Application.Current.Resources["ShowMeHow"].ToString()) && string.IsNullOrEmpty(addressTextBox.Text))
         {
           // show the clip board            
           ClipboardInfoGrid.Visibility = Visibility.Visible;

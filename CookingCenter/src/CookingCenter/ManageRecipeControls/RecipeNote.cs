@@ -214,7 +214,7 @@ namespace CookingCenter.ManageRecipeControls
             {
                 RecipeData rcpData = Recipe.DeserializeRecipeData(NoteRecipeTitle);
                 TextBox txtCtrNoteText = (TextBox)lstItemNotes.Template.FindName("CtrNoteText", lstItemNotes);
-                rcpData.NoteText = txtCtrNoteText.Text.ToString();
+                rcpData.NoteText = txtCtrNoteText.Text;
 
                 // The strokes are written to memory in the stroke format, and the bytes written
                 // become the stored note ink that the view event later reads back.
@@ -222,8 +222,7 @@ namespace CookingCenter.ManageRecipeControls
                 inkCanvas.Strokes.Save(ms);
                 rcpData.NoteInk = ms.ToArray();
 
-                Recipe onRecipe = new Recipe();
-                onRecipe.AddRecipe(rcpData);
+                new Recipe().AddRecipe(rcpData);
             }
             catch (Exception)
             {

@@ -31,13 +31,13 @@ namespace CookingCenter.ManageRecipeControls
             {
                 if (traceSwitch.Enabled)
                 {
-                    string WindowsFolder = Environment.GetFolderPath(
+                    string logPath = Environment.GetFolderPath(
                                             Environment.SpecialFolder.CommonApplicationData);
                     // Folder path may differ on each Windows installation
-                    WindowsFolder = Path.Combine(WindowsFolder, @"TouchSmartData\Recipes\Log");
-                    string Filename = WindowsFolder + @".txt";
+                    logPath = Path.Combine(logPath, @"TouchSmartData\Recipes\Log");
+                    string logFile = logPath + @".txt";
 
-                    _tr = new TextWriterTraceListener(Filename);
+                    _tr = new TextWriterTraceListener(logFile);
 
                     // AutoFlush writes each message at once, so the file is complete even if
                     // CloseLogFile never runs; Indent applies one level of three spaces to all

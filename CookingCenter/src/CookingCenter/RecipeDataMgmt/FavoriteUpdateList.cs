@@ -82,13 +82,13 @@ namespace CookingCenter.RecipeDataMgmt
                      ProbePlatform.LangCountry.Equals("zh-tw") || //Taiwan Chinese - zh-TW mapped to zh_tw
                      ProbePlatform.LangCountry.Equals("nb-no"))   //Norweigen - nb-NO mapped to nb_no
             {
-                string LocalVal = ProbePlatform.LangCountry.Replace('-', '_');
-                FolderPath = Path.Combine(userFolder, "TouchSmartData\\Recipes_" + LocalVal + "\\Favorites");
+                string locale = ProbePlatform.LangCountry.Replace('-', '_');
+                FolderPath = Path.Combine(userFolder, "TouchSmartData\\Recipes_" + locale + "\\Favorites");
             }
             else
             {
-                string[] LocalLang = ProbePlatform.LangCountry.Split('-');
-                FolderPath = Path.Combine(userFolder, "TouchSmartData\\Recipes_" + LocalLang[0].ToString() + "\\Favorites");
+                string[] localeArray = ProbePlatform.LangCountry.Split('-');
+                FolderPath = Path.Combine(userFolder, "TouchSmartData\\Recipes_" + localeArray[0] + "\\Favorites");
             }
         }
 

@@ -143,7 +143,6 @@ namespace CookingCenter.RecipeDataMgmt
                             BinaryFormatter objBinFor = new BinaryFormatter();
                             objBinFor.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
                             objBinFor.Binder = new RecipeDataBinder();
-                    objBinFor.Binder = new RecipeDataBinder();
                             objNewData = (RecipeData)(objBinFor.Deserialize(objStream));
                             if (objNewData != null)
                                 lstRecData.Add(objNewData);
@@ -212,13 +211,13 @@ namespace CookingCenter.RecipeDataMgmt
                 else
                 {
                     string[] szLangCountry = ProbePlatform.LangCountry.Split('-');
-                    szFile = System.IO.Path.Combine(szPath, @"TouchSmartData\Recipes_" + szLangCountry[0].ToString() + "\\Recipes\\");
+                    szFile = System.IO.Path.Combine(szPath, @"TouchSmartData\Recipes_" + szLangCountry[0] + "\\Recipes\\");
                 }
 
                 //Create the directory if it does not exist
-                if (Directory.Exists(szFile.ToString()).Equals(false))
+                if (Directory.Exists(szFile).Equals(false))
                 {
-                    Directory.CreateDirectory(szFile.ToString());
+                    Directory.CreateDirectory(szFile);
                 }
 
                 CurrentRecipePath = szFile;

@@ -118,15 +118,15 @@ namespace CookingCenter.RecipeDataMgmt
             {
                 // These five locales keep the region, with the dash turned into an underscore:
                 // pt-br gives TouchSmartData\Recipes_pt_br\Categories.
-                string temp_Locale = ProbePlatform.LangCountry.Replace('-', '_');
-                FolderPath = Path.Combine(appDataPath, @"TouchSmartData\Recipes_" + temp_Locale + @"\Categories");
+                string locale = ProbePlatform.LangCountry.Replace('-', '_');
+                FolderPath = Path.Combine(appDataPath, @"TouchSmartData\Recipes_" + locale + @"\Categories");
             }
             else
             {
                 // Any other locale keeps only the part before the first dash, so de-de gives
                 // Recipes_de; a value with no dash is used whole.
                 string[] localeArray = ProbePlatform.LangCountry.Split('-');
-                FolderPath = Path.Combine(appDataPath, @"TouchSmartData\Recipes_" + localeArray[0].ToString() + @"\Categories");
+                FolderPath = Path.Combine(appDataPath, @"TouchSmartData\Recipes_" + localeArray[0] + @"\Categories");
             }
         }
 

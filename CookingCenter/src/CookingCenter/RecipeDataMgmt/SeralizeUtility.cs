@@ -58,7 +58,7 @@ namespace CookingCenter.RecipeDataMgmt
         {
             try
             {
-                if (!string.IsNullOrEmpty(filePath) && !string.IsNullOrEmpty(filePath))
+                if (!string.IsNullOrEmpty(filePath))
                 {
                     using (StringWriter stringWriter = new StringWriter())
                     {

@@ -19,26 +19,26 @@ namespace SpeechTraining
         {
             try
             {
-                Process process = new Process();
-                process.StartInfo.UseShellExecute = false;
-                process.StartInfo.FileName = @"C:\Program Files (x86)\Hewlett-Packard\TouchSmart\SmartCenter 2.0\SmartCenter.exe";
-                process.StartInfo.Arguments = "minimize";
+                Process shellProcess = new Process();
+                shellProcess.StartInfo.UseShellExecute = false;
+                shellProcess.StartInfo.FileName = @"C:\Program Files (x86)\Hewlett-Packard\TouchSmart\SmartCenter 2.0\SmartCenter.exe";
+                shellProcess.StartInfo.Arguments = "minimize";
                 // Without the shell there is nothing to minimize, and the wizard still starts.
                 try
                 {
-                    process.Start();
+                    shellProcess.Start();
                 }
                 catch (Exception)
                 {
                 }
 
-                Process process1 = new Process();
+                Process wizardProcess = new Process();
 
-                process1.StartInfo.UseShellExecute = false;
-                process1.StartInfo.WorkingDirectory = @"C:\Windows\System32\Speech\SpeechUX";
-                process1.StartInfo.FileName = @"C:\Windows\System32\Speech\SpeechUX\SpeechUXWiz.exe";
-                process1.StartInfo.Arguments = "UserTraining,en-US";
-                process1.Start();
+                wizardProcess.StartInfo.UseShellExecute = false;
+                wizardProcess.StartInfo.WorkingDirectory = @"C:\Windows\System32\Speech\SpeechUX";
+                wizardProcess.StartInfo.FileName = @"C:\Windows\System32\Speech\SpeechUX\SpeechUXWiz.exe";
+                wizardProcess.StartInfo.Arguments = "UserTraining,en-US";
+                wizardProcess.Start();
 
             }
             catch (Exception)

@@ -25,7 +25,7 @@ namespace CookingCenter.SpeechControls
         /// True while asynchronous recognition runs; it blocks a second start and a stop while
         /// idle.
         /// </summary>
-        private bool bStatus = false;
+        private bool bRecognizing = false;
 
         public delegate void ProcessCommand(string Command);
         public event ProcessCommand OnProcessCommand;
@@ -35,10 +35,10 @@ namespace CookingCenter.SpeechControls
         /// </summary>
         public bool StartSpeech()
         {
-            if (SpeechEngine != null && !bStatus && wordsList.Count > 0)
+            if (SpeechEngine != null && !bRecognizing && wordsList.Count > 0)
             {
                 SpeechEngine.RecognizeAsync(RecognizeMode.Multiple);
-                bStatus = true;
+                bRecognizing = true;
                 return true;
             }
 
@@ -47,10 +47,10 @@ namespace CookingCenter.SpeechControls
 
         public bool StopSpeech()
         {
-            if (SpeechEngine != null && bStatus)
+            if (SpeechEngine != null && bRecognizing)
             {
                 SpeechEngine.RecognizeAsyncStop();
-                bStatus = false;
+                bRecognizing = false;
                 return true;
             }
 
@@ -85,7 +85,7 @@ namespace CookingCenter.SpeechControls
                     {
                         gr.SpeechRecognized -= new EventHandler<SpeechRecognizedEventArgs>(gr_SpeechRecognized);
                     }
-                    bStatus = false;
+                    bRecognizing = false;
                     SpeechEngine.UnloadAllGrammars();
                     SpeechEngine.Dispose();
                     SpeechEngine = null;

@@ -64,11 +64,11 @@ namespace ixvevo.SmartCenter.Lib
                 ProbePlatform.LangCountry = langCountry.ToLower();
             }
             //if the region isn't US, force the ADA to use TTS.
-            RegionInfo myRI1 = RegionInfo.CurrentRegion;
+            RegionInfo currentRegion = RegionInfo.CurrentRegion;
             // Recorded speech is used only when the region is the United States and the culture is
             // en-us; any other combination switches to text-to-speech, and in that case en-us
             // itself is stored as en.
-            if (myRI1.ThreeLetterISORegionName.Equals("USA") && ProbePlatform.LangCountry.Equals("en-us"))
+            if (currentRegion.ThreeLetterISORegionName.Equals("USA") && ProbePlatform.LangCountry.Equals("en-us"))
             {
                 ProbePlatform.IsSpeech = true; //use speech files rather than TTS
             }

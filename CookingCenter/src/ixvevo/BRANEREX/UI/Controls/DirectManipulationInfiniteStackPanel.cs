@@ -107,7 +107,7 @@ namespace ixvevo.BRANEREX.UI.Controls
         /// ring steps from the new index to the old one decide the direction, the index is put back
         /// to its old value, and the rendering handler then walks it to the target one slot at a
         /// time. Changes made by ComputeSelectedIndex set _internal first and are skipped here.
-        /// Example with 10 children (_wrapIndex 5), old 2 and new 5: ComputeVritualIndex gives 7,
+        /// Example with 10 children (_wrapIndex 5), old 2 and new 5: ComputeVirtualIndex gives 7,
         /// which is more than 5, so TargetOffset gains 3 slots, a positive target that produces
         /// three forward steps.
         /// </summary>
@@ -119,7 +119,7 @@ namespace ixvevo.BRANEREX.UI.Controls
 
             if (panel._wrapIndex > -1 && oldIndex != -1 && oldIndex != newIndex && panel._internal == false)
             {
-                int virtualIndex = panel.ComputeVritualIndex(oldIndex, newIndex);
+                int virtualIndex = panel.ComputeVirtualIndex(oldIndex, newIndex);
 
                 switch (panel.Orientation)
                 {
@@ -487,7 +487,7 @@ namespace ixvevo.BRANEREX.UI.Controls
         /// A selected index left past the last child, once children are removed, wraps to 0
         /// first; TrueIndex must be a valid child index for the loop to reach it.
         /// </summary>
-        private int ComputeVritualIndex(int TrueIndex)
+        private int ComputeVirtualIndex(int TrueIndex)
         {
             int SelectedInd = SelectedIndex;
             int index = 0;
@@ -507,7 +507,7 @@ namespace ixvevo.BRANEREX.UI.Controls
         /// Same ring count, but it starts from the given selectedIndex instead of the property; for
         /// example, going from 5 to 2 among 10 children takes 7 steps.
         /// </summary>
-        private int ComputeVritualIndex(int trueIndex, int selectedIndex)
+        private int ComputeVirtualIndex(int trueIndex, int selectedIndex)
         {
             int SelectedInd = selectedIndex;
             int index = 0;
@@ -642,7 +642,7 @@ namespace ixvevo.BRANEREX.UI.Controls
                 UIElement currentChild = InternalChildren[index];
                 if (currentChild != null)
                 {
-                    int virtualIndex = this.ComputeVritualIndex(index);
+                    int virtualIndex = this.ComputeVirtualIndex(index);
                     if (virtualIndex >= _wrapIndex)
                     {
                         int d = 0;
@@ -690,7 +690,7 @@ namespace ixvevo.BRANEREX.UI.Controls
                 UIElement currentChild = InternalChildren[index];
                 if (currentChild != null)
                 {
-                    int virtualIndex = this.ComputeVritualIndex(index);
+                    int virtualIndex = this.ComputeVirtualIndex(index);
                     if (virtualIndex * _h + _offsetCenterPoint > _panelHeight)
                     {
                         int d;

@@ -31,7 +31,7 @@ namespace ixvevo.BRANEREX.UI.Controls
       /// Distance the pointer may travel on each axis between press and release and still count as
       /// a tap, in Mouse.GetPosition units; the default is 2.
       /// </summary>
-      public static readonly DependencyProperty MovementThresholdProperty = DependencyProperty.Register("MovementThreshold", typeof(double), typeof(DirectManipulationListSelector), new FrameworkPropertyMetadata((double)2));
+      public static readonly DependencyProperty MovementThresholdProperty = DependencyProperty.Register("MovementThreshold", typeof(double), typeof(DirectManipulationListSelector), new FrameworkPropertyMetadata(2d));
       public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register("SelectedItem", typeof(object), typeof(DirectManipulationListSelector));
       /// <summary>
       /// -1 means nothing is selected; every change runs OnSelectedIndexChanged, which syncs the

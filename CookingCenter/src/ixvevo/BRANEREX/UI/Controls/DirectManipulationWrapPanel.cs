@@ -200,7 +200,7 @@ namespace ixvevo.BRANEREX.UI.Controls
             // Check if we are currently using Direct Manipulation.
             if (_isDragging)
             {
-                double y;
+                double mousePos;
                 // _moved latches once the pointer has strayed more than MovementThreshold from the
                 // press point on either axis, for example 3 px with the default of 2, and it stays
                 // set until the next press.
@@ -221,9 +221,9 @@ namespace ixvevo.BRANEREX.UI.Controls
                     case Orientation.Horizontal:
                         if (_moved)
                         {
-                            y = Mouse.GetPosition(this).Y;
+                            mousePos = Mouse.GetPosition(this).Y;
 
-                            _speed = _lastPosition.Y - y;
+                            _speed = _lastPosition.Y - mousePos;
                             // Movement that pushes further past either edge is scaled to a tenth,
                             // which gives the rubber-band feel. At offset 0, pulling down 20 px
                             // moves the offset by only 2. Movement back toward the allowed range
@@ -252,8 +252,8 @@ namespace ixvevo.BRANEREX.UI.Controls
                         {
                             // Same per-frame follow and edge damping along X, using the column
                             // width _w.
-                            y = Mouse.GetPosition(this).X;
-                            _speed = _lastPosition.X - y;
+                            mousePos = Mouse.GetPosition(this).X;
+                            _speed = _lastPosition.X - mousePos;
                             if ((LocationOffset - _speed > 0 && _speed < 0) || (LocationOffset - _speed < ActualWidth - _numColumns * _w && _speed > 0))
                             {
                                 // Slow boundary movement to provoke spring effect.

@@ -509,8 +509,8 @@ namespace CookingCenter.MainLayoutControls
         {
             try
             {
-                List<string> HDST = BluetoothControls.settings.Deserialize(true);
-                string headsetinfo = HDST.ElementAt(0);
+                List<string> connectedHeadsets = BluetoothControls.settings.Deserialize(true);
+                string headsetinfo = connectedHeadsets.ElementAt(0);
                 string[] result = headsetinfo.Split('[');
 
                 if (string.IsNullOrEmpty(result[0]))
@@ -672,9 +672,9 @@ namespace CookingCenter.MainLayoutControls
             BusyWaitIndicator.StartAnimation();
             BusyWaitIndicator.Visibility = Visibility.Visible;
 
-            List<string> HDST = BluetoothControls.settings.Deserialize(true);
-            if (HDST.Count > 0)
-                HeadsetName = HDST.ElementAt(0);
+            List<string> connectedHeadsets = BluetoothControls.settings.Deserialize(true);
+            if (connectedHeadsets.Count > 0)
+                HeadsetName = connectedHeadsets.ElementAt(0);
 
             if (!string.IsNullOrEmpty(HeadsetName))                // Disconnect Bluetooth only if device is connected 
             {
@@ -780,9 +780,9 @@ namespace CookingCenter.MainLayoutControls
             BusyWaitIndicator.StartAnimation();
             BusyWaitIndicator.Visibility = Visibility.Visible;
 
-            List<string> HDST = BluetoothControls.settings.Deserialize(true);
-            if (HDST.Count > 0)
-                HeadsetName = HDST.ElementAt(0);
+            List<string> connectedHeadsets = BluetoothControls.settings.Deserialize(true);
+            if (connectedHeadsets.Count > 0)
+                HeadsetName = connectedHeadsets.ElementAt(0);
 
             if (!string.IsNullOrEmpty(HeadsetName))             // Connect Bluetooth only if device is selected 
             {
@@ -1027,8 +1027,8 @@ namespace CookingCenter.MainLayoutControls
                             {
                                 // The Bluetooth image appears only if a headset is stored in
                                 // settings.
-                                List<string> HDST = BluetoothControls.settings.Deserialize(true);
-                                if (HDST.Count > 0)
+                                List<string> connectedHeadsets = BluetoothControls.settings.Deserialize(true);
+                                if (connectedHeadsets.Count > 0)
                                     grdBluetoothImage.Visibility = Visibility.Visible;
                             }
 
